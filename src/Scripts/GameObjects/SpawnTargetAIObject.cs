@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SpawnTargetAIObject : SpawnObject {
+    // only for AI aiming behavior
+}
