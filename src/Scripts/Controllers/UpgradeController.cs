@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Security;
 using System.Collections.Generic;
-using GameUtils;
+using static GameUtils;
 using DeltaDNA;
 
 public class UpgradeController : UnitySingleton<UpgradeController> {

@@ -103,7 +103,7 @@ public class BuildingObject : BaseObject
             {
                 SpawnConsumable();
 
-                this.consumableProductionTimer += this.consumableTimeProduction;
+                this.consumableProductionTimer += GetConsumableTimeProductionWithDifficulty();
             }
 
             UpdateProductionRadialBar();

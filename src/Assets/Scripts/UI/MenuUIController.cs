@@ -434,7 +434,7 @@ public class MenuUIController : UnitySingleton<MenuUIController>
         selectedConsumableID = GameUtils.EConsumable.Repair;
 
         dailyMarkerOn.SetActive(!UnitySingleton<DailyController>.Instance.IsDailyComplete());
-        dailyMarkerOff.SetActive(!UnitySingleton<DailyController>.Instance.IsDailyComplete());
+        dailyMarkerOff.SetActive(UnitySingleton<DailyController>.Instance.IsDailyComplete());
     }
 
     void WeaponUpgradeCallBacks()

@@ -1,0 +1,108 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections.Generic;
+using static GameUtils;
+using DeltaDNA;
+
+public class AchievementController : UnitySingleton<AchievementController> {
+	
+	private static List<Achievement> achievements = null;
+	
+	private AchievementData[] achievementsData;
+	
+	public List<Achievement> Achievements {
+		get { return achievements; }
+	}
+	
+	public AchievementData[] AchievementsData {
+		get {
+			if (this.achievementsData == null) {
+				this.achievementsData = Resources.LoadAll<AchievementData>("Achievements");
+			}
+			return this.achievementsData;
+		}
+	}
+	
+	public void SaveAchievements(DataController.SAVEPRIORITY priority) {
+		UnitySingleton<DataController>.Instance.SaveAchievementData(priority);
+	}
+	
+	public void LoadAchievements(List<Achievement> remoteAchievements) {
+		if (remoteAchievements == null) {
+			Exception loadException = JsonUtils<List<Achievement>>.Load("achievements1_21.json", out achievements, ELoadType.DynamicData);
+			if (loadException != null && loadException.GetType() == typeof(FileLoadException)) {
+				ResetAchievements();
+			}
+		} else {
+			achievements = remoteAchievements;
+		}
+	}
+	
+	public void ResetAchievements() {
+		achievements = new List<Achievement>();
+		foreach (AchievementData achievementData in AchievementsData) {
+			achievements.Add(new Achievement(achievementData.achievementID));
+		}
+		SaveAchievements(DataController.SAVEPRIORITY.QUEUE);
+	}
+	
+	public AchievementData GetAchievementData(int achievementID) {
+		return Array.Find(AchievementsData, achievementData => achievementData.achievementID == achievementID);
+	}
+	
+	public void UpdateAchievementProgression(AchievementData.EAchievementType type, int amount, AchievementData.EAchievementOverride overrideType) {
+		foreach (Achievement achievement in achievements) {
+			AchievementData achievementData = GetAchievementData(achievement.achievementID);
+			if (achievementData == null || achievementData.achievementType != type || achievement.completed) {
+				continue;
+			}
+			
+			switch (overrideType) {
+				case AchievementData.EAchievementOverride.Progress:
+					achievement.progress += amount;
+					break;
+			}
+			
+			if (achievement.progress >= achievementData.goal) {
+				achievement.progress = achievementData.goal;
+				achievement.completed = true;
+				achievement.isNew = true;
+				
+				GameEvent gameEvent = new GameEvent("achievementCompleted")
+					.AddParam("achievementID", achievement.achievementID);
+				DDNA.Instance.RecordEvent(gameEvent);
+			}
+		}
+		SaveAchievements(DataController.SAVEPRIORITY.QUEUE);
+	}
+	
+	/// <summary>
+	/// Newly completed achievements that the player has not seen yet.
+	/// </summary>
+	public int GetNewAchievementAmount() {
+		return achievements.FindAll(achievement => achievement.isNew).Count;
+	}
+	
+	public void UpdateAchievementUI() {
+		foreach (Achievement achievement in achievements) {
+			achievement.isNew = false;
+		}
+		SaveAchievements(DataController.SAVEPRIORITY.QUEUE);
+	}
+	
+	[Serializable]
+	public class Achievement {
+		public int achievementID;
+		public int progress;
+		public bool completed;
+		public bool isNew;
+		
+		public Achievement() {
+		}
+		
+		public Achievement(int achievementID) {
+			this.achievementID = achievementID;
+		}
+	}
+}

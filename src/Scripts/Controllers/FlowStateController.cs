@@ -1,0 +1,106 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using System;
+using System.Collections.Generic;
+using DeltaDNA;
+using GooglePlayGames;
+
+public class FlowStateController : UnitySingleton<FlowStateController> {
+	
+	public const string MENU_SCENE = "Menu";
+	public const string BATTLE_SCENE = "Battle";
+	
+	[SerializeField] private GameObject loadingScreen;
+	
+	// The Android back button calls the newest callback.
+	private List<Action> backButtonCallbacks = new List<Action>();
+	
+	public override void Awake() {
+		base.Awake();
+		if (Instance != this) {
+			return;
+		}
+		
+		// Application start
+		LoadingScreen(true);
+		if (!DDNA.Instance.HasStarted) {
+			DDNA.Instance.StartSDK();
+		}
+		UnitySingleton<DataController>.Instance.RequestLoadData();
+		
+		SceneManager.sceneLoaded += OnSceneLoaded;
+	}
+	
+	public override void OnDestroy() {
+		base.OnDestroy();
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+	
+	public override bool Update() {
+		if (!base.Update()) {
+			return false;
+		}
+		
+		if (Input.GetKeyDown(KeyCode.Escape) && this.backButtonCallbacks.Count > 0) {
+			this.backButtonCallbacks[this.backButtonCallbacks.Count - 1]();
+		}
+		
+		return true;
+	}
+	
+	private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
+		if (mode == LoadSceneMode.Single && scene.name == MENU_SCENE) {
+			RegisterBackButton(ShowQuitInfoPanel);
+		}
+	}
+	
+	#region Scenes
+	
+	public bool IsInBattleScene() {
+		return SceneManager.GetActiveScene().name == BATTLE_SCENE;
+	}
+	
+	public void LoadScene(string sceneName) {
+		LoadingScreen(true);
+		this.backButtonCallbacks.Clear();
+		SceneManager.LoadScene(sceneName);
+	}
+	
+	public void LoadingScreen(bool show) {
+		if (this.loadingScreen) {
+			this.loadingScreen.SetActive(show);
+		}
+	}
+	
+	#endregion
+	
+	#region Back button
+	
+	public void RegisterBackButton(Action callback) {
+		this.backButtonCallbacks.Remove(callback);
+		this.backButtonCallbacks.Add(callback);
+	}
+	
+	public void UnregisterBackButton(Action callback) {
+		this.backButtonCallbacks.Remove(callback);
+	}
+	
+	public void ShowQuitInfoPanel() {
+		UnitySingleton<MenuUIController>.Instance.ShowQuitInfoPopup(true);
+	}
+	
+	public void Quit() {
+		UnitySingleton<DataController>.Instance.SaveData();
+		Application.Quit();
+	}
+	
+	#endregion
+	
+	public void OnAuthenticationCallbackAndroid(bool success) {
+		Debug.Log("FlowStateController: Google Play sign-in " + (success ? "succeeded" : "failed"));
+		
+		GameEvent gameEvent = new GameEvent("gpgsAuthentication")
+			.AddParam("success", success);
+		DDNA.Instance.RecordEvent(gameEvent);
+	}
+}

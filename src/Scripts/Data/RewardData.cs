@@ -1,0 +1,6 @@
+public class RewardData {
+
+    public enum ERewardType {
+        Pack
+    }
+}
