@@ -33,6 +33,10 @@ public class BoosterController : UnitySingleton<BoosterController> {
 		return 1.0f; // TODO(issue 5)
 	}
 	
+	public void ActivateBoosterPack(EBoosterPackType type) {
+		// TODO(issue 5)
+	}
+	
 	public void AwardBattleBoost(Vector3 position) {
 		// TODO(issue 5)
 	}
