@@ -59,11 +59,13 @@ public static class GameUtils {
 		LootReward,
 		BoosterLootReward,
 		WeaponUnlocked,
-		WeaponUpgraded
+		WeaponUpgraded,
+		PackBought
 	}
 	
 	public enum GoldSource {
-		LootReward
+		LootReward,
+		PackBought
 	}
 	
 	public enum EGameDifficulty {

@@ -6,5 +6,16 @@ namespace GameData {
 
         public GameUtils.ECurrencyType currencyType;
         public float packPrice;
+        public EPackType packType;
+        public GameUtils.BaseID weaponID = GameUtils.BaseID.NONE;
+        public Sprite packImage;
+        public int prizeAmount;
+        public BoosterController.EBoosterPackType boosterType;
+
+        public enum EPackType {
+            WeaponUpgrade,
+            Support,
+            Booster
+        }
     }
 }
