@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -84,9 +85,24 @@ public class AchievementController : UnitySingleton<AchievementController> {
 		return achievements.FindAll(achievement => achievement.isNew).Count;
 	}
 	
+	/// <summary>
+	/// Lists the achievements with their progress in the profile tab's AchievementList; once shown, none counts as new.
+	/// </summary>
 	public void UpdateAchievementUI() {
-		foreach (Achievement achievement in achievements) {
-			achievement.isNew = false;
+		Transform achievementList = GameObject.Find("AchievementList").transform;
+		for (int i = 0; i < achievements.Count; i++) {
+			if (i == achievementList.childCount) {
+				Instantiate(Resources.Load("AchievementItem"), Vector3.zero, Quaternion.identity, achievementList);
+			}
+			GameObject achievementItem = achievementList.GetChild(i).gameObject;
+			AchievementData achievementData = GetAchievementData(achievements[i].achievementID);
+			
+			achievementItem.GetComponent<LocalizedText>().LocalizedTextID = achievementData.nameID;
+			GameUtils.GetChildGameObject(achievementItem, "TextProgress").GetComponent<Text>().text = achievements[i].progress + "/" + achievementData.goal;
+			GameUtils.GetChildGameObject(achievementItem, "SliderProgress").GetComponent<Slider>().value = (float)achievements[i].progress / achievementData.goal;
+			GameUtils.GetChildGameObject(achievementItem, "Completed").SetActive(achievements[i].completed);
+			
+			achievements[i].isNew = false;
 		}
 		SaveAchievements(DataController.SAVEPRIORITY.QUEUE);
 	}
