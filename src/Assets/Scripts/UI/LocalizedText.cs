@@ -12,6 +12,9 @@ public class LocalizedText : MonoBehaviour
 
     private string localizedFullText;
 
+    // The language of the text shown.
+    private SystemLanguage shownLanguage;
+
     /// <summary>
     /// The id of the text to show.
     /// </summary>
@@ -37,14 +40,25 @@ public class LocalizedText : MonoBehaviour
         }
     }
 
-    private void Start()
+    // A text shows its language from its first activation.
+    private void Awake()
     {
         Refresh();
+    }
+
+    // A text inactive when the language changed shows the new language once active again.
+    private void Update()
+    {
+        if (this.shownLanguage != UnitySingleton<LocalizationManager>.Instance.CurrentLanguage)
+        {
+            Refresh();
+        }
     }
 
     public void Refresh()
     {
         LocalizationManager localizationManager = UnitySingleton<LocalizationManager>.Instance;
+        this.shownLanguage = localizationManager.CurrentLanguage;
         string text;
         if (this.localizedFullText != null)
         {
