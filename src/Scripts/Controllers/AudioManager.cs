@@ -9,6 +9,10 @@ public class AudioManager : UnitySingleton<AudioManager> {
 	
 	public override void Awake() {
 		base.Awake();
+		if (Instance != this) {
+			return;
+		}
+		
 		this.musicSource = gameObject.AddComponent<AudioSource>();
 		this.musicSource.loop = true;
 		this.musicSource.volume = GetMusicVolumeJSON();

@@ -15,6 +15,8 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 	// The Android back button calls the newest callback.
 	private List<Action> backButtonCallbacks = new List<Action>();
 	
+	private bool signedIn = false;
+	
 	public override void Awake() {
 		base.Awake();
 		if (Instance != this) {
@@ -27,6 +29,11 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 			DDNA.Instance.StartSDK();
 		}
 		UnitySingleton<DataController>.Instance.RequestLoadData();
+		
+		// A player signed in to Google Play is signed in again at start.
+		if (UnitySingleton<SettingsController>.Instance.Settings.googlePlaySignedIn) {
+			PlayGamesPlatform.Instance.Authenticate(OnAuthenticationCallbackAndroid);
+		}
 		
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}
@@ -43,6 +50,11 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 		
 		if (Input.GetKeyDown(KeyCode.Escape) && this.backButtonCallbacks.Count > 0) {
 			this.backButtonCallbacks[this.backButtonCallbacks.Count - 1]();
+		}
+		
+		// Signed out from the options: not signed in again at the next start.
+		if (this.signedIn && !PlayGamesPlatform.Instance.IsAuthenticated()) {
+			SaveSignedIn(false);
 		}
 		
 		return true;
@@ -98,9 +110,16 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 	
 	public void OnAuthenticationCallbackAndroid(bool success) {
 		Debug.Log("FlowStateController: Google Play sign-in " + (success ? "succeeded" : "failed"));
+		SaveSignedIn(success);
 		
 		GameEvent gameEvent = new GameEvent("gpgsAuthentication")
 			.AddParam("success", success);
 		DDNA.Instance.RecordEvent(gameEvent);
+	}
+	
+	private void SaveSignedIn(bool signedIn) {
+		this.signedIn = signedIn;
+		UnitySingleton<SettingsController>.Instance.Settings.googlePlaySignedIn = signedIn;
+		UnitySingleton<SettingsController>.Instance.SaveSettings();
 	}
 }

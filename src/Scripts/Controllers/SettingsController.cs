@@ -59,5 +59,7 @@ public class SettingsController : UnitySingleton<SettingsController> {
 		public float musicVolume = 1.0f;
 		public float soundVolume = 1.0f;
 		public SystemLanguage language = SystemLanguage.English;
+		// signed in to Google Play when the game last ran
+		public bool googlePlaySignedIn = false;
 	}
 }
