@@ -60,7 +60,9 @@ public static class GameUtils {
 		BoosterLootReward,
 		WeaponUnlocked,
 		WeaponUpgraded,
-		PackBought
+		PackBought,
+		EnemyKilled,
+		MultiKill
 	}
 	
 	public enum GoldSource {
@@ -97,7 +99,10 @@ public static class GameUtils {
 		JET,
 		BALLISTICMISSILE,
 		CONVOY,
-		TRANSPORT
+		TRANSPORT,
+		REPAIRTANK,
+		ECMPLANE,
+		SHIELDTANK
 	}
 	
 	public enum EMovementType {
@@ -221,12 +226,26 @@ public static class GameUtils {
 		}
 	}
 	
+	/// <summary>
+	/// Enemies are tougher on harder difficulties.
+	/// </summary>
+	public static float GetEnemyHealthMultiplier(EGameDifficulty difficulty) {
+		switch (difficulty) {
+			case EGameDifficulty.Hard:
+				return 1.3f;
+			case EGameDifficulty.Insane:
+				return 1.6f;
+			default:
+				return 1.0f;
+		}
+	}
+	
 	#endregion
 	
 	#region Units
 	
 	public static bool IsBossUnit(UnitType unitType) {
-		return false;
+		return unitType == UnitType.REPAIRTANK || unitType == UnitType.ECMPLANE || unitType == UnitType.SHIELDTANK;
 	}
 	
 	public static bool IsSpecialUnit(UnitType unitType) {

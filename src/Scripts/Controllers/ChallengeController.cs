@@ -1,4 +1,7 @@
 using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -12,6 +15,45 @@ public class ChallengeController : UnitySingleton<ChallengeController> {
 	
 	private static ChallengeData.EChallengeType currentChallengeTab = ChallengeData.EChallengeType.Mission;
 	private static ChallengeData currentChallenge = null;
+	// a won operation reached a new level: the menu shows what it unlocks when it comes back
+	private static bool newLevelReached = false;
+	
+	// the campaign's operations, the last stands and the daily event
+	private ChallengeData[] challengesData;
+	
+	#region Unity messages
+	
+	public override void Awake() {
+		base.Awake();
+		if (Instance != this) {
+			return;
+		}
+		
+		this.challengesData = Resources.LoadAll<ChallengeData>("Challenges");
+		SceneManager.sceneLoaded += OnSceneLoaded;
+	}
+	
+	public override void OnDestroy() {
+		base.OnDestroy();
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+	
+	private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
+		if (scene.name != FlowStateController.MENU_SCENE) {
+			return;
+		}
+		
+		FillChallengeLists();
+		if (newLevelReached) {
+			newLevelReached = false;
+			int level = GetChallengeProgressionIndex() - 1;
+			UnitySingleton<WeaponController>.Instance.UnlockStandardWeaponByLevel(level);
+			UnitySingleton<WeaponController>.Instance.ShowUnlockAdvancedWeaponByLevel(level);
+			UnitySingleton<ConsumableController>.Instance.UnlockConsumableByLevel(level);
+		}
+	}
+	
+	#endregion
 	
 	#region Saved progress
 	
@@ -91,8 +133,15 @@ public class ChallengeController : UnitySingleton<ChallengeController> {
 		return operationsJSON.FindAll(operation => operation.completed).Count + 1;
 	}
 	
+	/// <summary>
+	/// The operation whose win completes the sector.
+	/// </summary>
 	public int ConvertSectorNumberToChallengeNumber(int sectorNumber) {
-		return sectorNumber; // TODO(issue 4)
+		return GetChallenges(ChallengeData.EChallengeType.Operation)[sectorNumber - 1].challengeID;
+	}
+	
+	private ChallengeData[] GetChallenges(ChallengeData.EChallengeType challengeType) {
+		return Array.FindAll(this.challengesData, challengeData => challengeData.challengeType == challengeType);
 	}
 	
 	public ChallengeData GetCurrentChallenge() {
@@ -108,11 +157,99 @@ public class ChallengeController : UnitySingleton<ChallengeController> {
 	}
 	
 	public ChallengeData.WaveData2 GetCurrentWaveData() {
-		return null; // TODO(issue 4)
+		return currentChallenge.waves[UnitySingleton<WaveController>.Instance.CurrentWaveIndex];
+	}
+	
+	public void StartChallenge(ChallengeData challenge) {
+		currentChallenge = challenge;
+		UnitySingleton<FlowStateController>.Instance.LoadScene(FlowStateController.BATTLE_SCENE);
 	}
 	
 	public void LastStandButtonClicked(int id) {
-		// TODO(issue 4)
+		StartChallenge(Array.Find(GetChallenges(ChallengeData.EChallengeType.LastStand), lastStand => lastStand.challengeID == id));
+	}
+	
+	/// <summary>
+	/// The menu's lists: the operations reached, the last stands and the daily event.
+	/// </summary>
+	private void FillChallengeLists() {
+		GameObject menuCanvas = GameObject.Find("MenuUICanvas");
+		
+		GameObject operationList = GetChildGameObject(menuCanvas, "OperationList");
+		ChallengeData[] operations = GetChallenges(ChallengeData.EChallengeType.Operation);
+		for (int i = 0; i < Mathf.Min(GetChallengeProgressionIndex(), operations.Length); i++) {
+			ChallengeData operation = operations[i];
+			AddListItem(operationList, "Operation " + (i + 1), operation, () => { StartChallenge(operation); });
+		}
+		
+		GameObject lastStandList = GetChildGameObject(menuCanvas, "LastStandList");
+		ChallengeData[] lastStands = GetChallenges(ChallengeData.EChallengeType.LastStand);
+		for (int i = 0; i < lastStands.Length; i++) {
+			int lastStandID = lastStands[i].challengeID;
+			AddListItem(lastStandList, "LastStand " + (i + 1), lastStands[i], () => { UnitySingleton<MenuUIController>.Instance.ShowLastStandInfoPopup(true, lastStandID); });
+		}
+		
+		ChallengeData daily = GetChallenges(ChallengeData.EChallengeType.Daily)[0];
+		AddListItem(GetChildGameObject(menuCanvas, "EventList"), "Daily", daily, () => { StartChallenge(daily); });
+	}
+	
+	private void AddListItem(GameObject list, string itemName, ChallengeData challenge, UnityAction action) {
+		GameObject item = (GameObject)Instantiate(Resources.Load("ChallengeListItem"));
+		item.name = itemName;
+		item.transform.SetParent(list.transform, false);
+		item.GetComponentInChildren<Text>().text = UnitySingleton<LocalizationManager>.Instance.GetLocalizedString(challenge.nameID);
+		item.GetComponent<Button>().onClick.AddListener(action);
+	}
+	
+	#endregion
+	
+	#region End of a battle
+	
+	/// <summary>
+	/// The challenge's best score; an operation won for the first time reaches a new level, the daily is done for the day.
+	/// </summary>
+	public void ChallengeWon(int score) {
+		ChallengeJSON challengeJSON = challengesJSON.Find(challenge => challenge.challengeID == currentChallenge.challengeID);
+		if (challengeJSON == null) {
+			challengeJSON = new ChallengeJSON();
+			challengeJSON.challengeID = currentChallenge.challengeID;
+			challengesJSON.Add(challengeJSON);
+		}
+		challengeJSON.completed = true;
+		challengeJSON.bestScore = Mathf.Max(challengeJSON.bestScore, score);
+		UnitySingleton<DataController>.Instance.SaveChallengeData(DataController.SAVEPRIORITY.INSTANT);
+		
+		switch (currentChallenge.GetChallengeType()) {
+			case ChallengeData.EChallengeType.Operation:
+				if (!operationsJSON.Exists(operation => operation.operationID == currentChallenge.challengeID)) {
+					OperationJSON operationJSON = new OperationJSON();
+					operationJSON.operationID = currentChallenge.challengeID;
+					operationJSON.completed = true;
+					operationsJSON.Add(operationJSON);
+					UnitySingleton<DataController>.Instance.SaveOperationData(DataController.SAVEPRIORITY.INSTANT);
+					newLevelReached = true;
+				}
+				break;
+			case ChallengeData.EChallengeType.Daily:
+				UnitySingleton<DailyController>.Instance.CompleteDaily();
+				break;
+		}
+	}
+	
+	/// <summary>
+	/// A last stand ends when its bases are gone: its best round is kept, and the score goes to its leaderboard.
+	/// </summary>
+	public void LastStandLost(int round, int score) {
+		LastStandJSON lastStandJSON = lastStandsJSON.Find(lastStand => lastStand.lastStandID == currentChallenge.challengeID);
+		if (lastStandJSON == null) {
+			lastStandJSON = new LastStandJSON();
+			lastStandJSON.lastStandID = currentChallenge.challengeID;
+			lastStandsJSON.Add(lastStandJSON);
+		}
+		lastStandJSON.bestRound = Mathf.Max(lastStandJSON.bestRound, round);
+		UnitySingleton<DataController>.Instance.SaveLastStandData(DataController.SAVEPRIORITY.INSTANT);
+		
+		UnitySingleton<LeaderboardController>.Instance.SubmitScore(currentChallenge.nameID, score);
 	}
 	
 	#endregion

@@ -10,6 +10,7 @@ public class BaseObject : SightRadiusObject {
 
     private float maxHealth;
     private PathNode node;
+    private bool initialized = false;
 
     public GameUtils.BaseID BaseID {
         get { return this.baseID; }
@@ -30,15 +31,44 @@ public class BaseObject : SightRadiusObject {
         set { this.node = value; }
     }
 
+    /// <summary>
+    /// False until the base is initialized, and once it is destroyed.
+    /// </summary>
     public virtual bool Update() {
-        return true; // TODO(issue 4)
+        if (!this.initialized) {
+            this.initialized = this.InitBase();
+        }
+        return this.initialized && !this.isDead;
     }
 
     protected virtual bool InitBase() {
-        return true; // TODO(issue 4)
+        UnitySingleton<BaseController>.Instance.Bases.Add(this.baseID, this.gameObject);
+        return true;
     }
 
+    /// <summary>
+    /// An enemy reached the base.
+    /// </summary>
+    public void ReceiveDamage(float damage) {
+        if (this.isDead) return;
+
+        this.health -= damage;
+        if (this.health <= 0.0f) {
+            this.health = 0.0f;
+            this.BaseDestroyed(damage);
+            this.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// The enemies heading for the base turn to another one.
+    /// </summary>
     protected virtual void BaseDestroyed(float value) {
-        // TODO(issue 4)
+        this.isDead = true;
+        UnitySingleton<PathFindingController>.Instance.RemoveEndNode(this.node);
+        UnitySingleton<BaseController>.Instance.RemoveBase(this.baseID);
+        if (UnitySingleton<BaseController>.Instance.Bases.Count > 0) {
+            UnitySingleton<EnemyController>.Instance.RefreshEnemiesDestination(this.gameObject);
+        }
     }
 }
