@@ -191,6 +191,9 @@ public class WaveController : UnitySingleton<WaveController> {
 		this.credits[source] = earned + amount;
 	}
 	
+	/// <summary>
+	/// Shows credits earned where they were earned (RecordCredits keeps them).
+	/// </summary>
 	public void AddCredits(int amount, Vector3 position, CreditsSource source, FlyingTextObject.EFlyingTextDirection direction) {
 		ShowFlyingText(FlyingTextObject.EFlyingTextType.Credits, "+" + amount, position, direction);
 	}
