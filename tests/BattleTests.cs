@@ -23,19 +23,17 @@ public class BattleTests : GameTest
     /// <summary>
     /// The player taps the first enemy alive every half second, until the battle ends or the time is up.
     /// </summary>
-    string Fight(float seconds)
+    void Fight(float seconds)
     {
-        string shown = "";
         for (float t = 0; t < seconds && InBattle; t += 0.5f)
         {
             MovingEnemyObject enemy = Alive.FirstOrDefault();
             if (enemy != null)
             {
-                shown += Run($"tap {enemy.transform.position.x:0} {enemy.transform.position.y:0}");
+                Run($"tap {enemy.transform.position.x:0} {enemy.transform.position.y:0}");
             }
-            shown += Run("wait 0.5");
+            Run("wait 0.5");
         }
-        return shown;
     }
 
     /// <summary>
