@@ -58,8 +58,9 @@ public class BattleTests : GameTest
         Assert.Equal(ChallengeData.EChallengeType.Operation, Waves.CurrentChallengeType);
         Assert.DoesNotContain("LoadingScreen", campaign);
         // one weapon and one position: the artillery is placed by itself
-        Assert.Contains("ARTILLERY\n      WeaponCanvas\n        BaseName \"Artillery\"\n        AmmoValue \"5\"", campaign);
-        Assert.Contains("CITY\n    BaseName \"City\"", campaign);
+        Assert.Contains("ARTILLERY\n      WeaponIconTop [sprite WeaponArtilleryTop at 760 420]", campaign);
+        Assert.Contains("BaseName \"Artillery\"\n        AmmoValue \"5\"", campaign);
+        Assert.Contains("BaseName \"City\"", campaign);
 
         string lastStand = Run("scene Menu", "wait 1", "click LastStandButton", "click LastStand 1", "show LastStandInfoPanel", "click DismissLastStandInfoButton", "wait 1");
         Assert.Contains("BossDesc \"Hold out as long as you can", lastStand);

@@ -283,6 +283,9 @@ namespace UnityEngine
                     case Image i when i.sprite:
                         sb.Append(" [image ").Append(i.sprite.name).Append(']');
                         break;
+                    case SpriteRenderer r when r.enabled && r.sprite:
+                        sb.Append(" [sprite ").Append(r.sprite.name).Append(" at ").Append(Mathf.RoundToInt(r.transform.position.x)).Append(' ').Append(Mathf.RoundToInt(r.transform.position.y)).Append(']');
+                        break;
                 }
             }
             return sb.ToString();
