@@ -17,7 +17,7 @@ public static class JsonUtils<T> {
 	
 	public static void Save(string fileName, T data, bool encrypt) {
 		string json = JsonConvert.SerializeObject(data, serializerSettings);
-		File.WriteAllText(GetPath(fileName), json, Encoding.UTF8);
+		File.WriteAllText(GetPath(fileName), json);
 	}
 	
 	/// <summary>
