@@ -24,7 +24,11 @@ public static class GameUtils {
 		ROCKETS = 4,
 		FLAK = 5,
 		COUNT = 6,
-		CITY = 7
+		CITY = 7,
+		AMMODEPOT = 8,
+		RADARSTATION = 9,
+		JAMMER = 10,
+		AIRFIELD = 11
 	}
 	
 	public enum EWeaponUpgrade {

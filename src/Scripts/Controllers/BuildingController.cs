@@ -8,8 +8,12 @@ public class BuildingController : UnitySingleton<BuildingController> {
 		base.Awake();
 		
 		BuildingData[] buildingsData = Resources.LoadAll<BuildingData>("Buildings");
+		// A building that produces a consumable stands once the player has unlocked it.
 		foreach (BuildingPositionObject position in FindObjectsOfType<BuildingPositionObject>()) {
-			PlaceBuilding(Array.Find(buildingsData, buildingData => buildingData.baseID == position.BuildingType), position);
+			BuildingData buildingData = Array.Find(buildingsData, data => data.baseID == position.BuildingType);
+			if (buildingData.consumableProduction == EConsumable.Count || UnitySingleton<ConsumableController>.Instance.IsConsumableUnlocked(buildingData.consumableProduction)) {
+				PlaceBuilding(buildingData, position);
+			}
 		}
 	}
 	
@@ -22,7 +26,15 @@ public class BuildingController : UnitySingleton<BuildingController> {
 		buildingObject.InitBuildingData(buildingData);
 	}
 	
+	/// <summary>
+	/// The consumable a building produced was collected: the building shows its production again.
+	/// </summary>
 	public void ConsumableConsumed(LootObject.ELootType lootType) {
-		// TODO(issue 5)
+		foreach (GameObject baseObject in UnitySingleton<BaseController>.Instance.Bases.Values) {
+			BuildingObject building = baseObject.GetComponent<BuildingObject>();
+			if (building && building.ConsumableProduction.ToString() == lootType.ToString()) {
+				building.ManageConsumableProductionUIVisibility(-1);
+			}
+		}
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using static GameUtils;
+using DeltaDNA;
 
 public class ConsumableController : UnitySingleton<ConsumableController> {
 	
@@ -12,8 +13,31 @@ public class ConsumableController : UnitySingleton<ConsumableController> {
 	private static ConsumableData consumables = null;
 	
 	[SerializeField]
+	[Tooltip("Health the repair gives back to each base.")]
+	private float repairHealth = 50.0f;
+	[SerializeField]
+	[Tooltip("The reload gives each weapon its starting ammo this many times (WeaponController's ammoCountMultiplierForReload); the menu shows it.")]
+	private int reloadAmmoMultiplier = 2;
+	[SerializeField]
 	[Tooltip("How long the pulse reveals the enemies it reaches, in seconds.")]
 	private float pulseDuration = 5.0f;
+	[SerializeField]
+	[Tooltip("How long the enemies move slower, in seconds.")]
+	private float slowerDuration = 10.0f;
+	[SerializeField]
+	[Tooltip("The enemies' speed while slowed, times.")]
+	private float slowerSpeedMultiplier = 0.5f;
+	[SerializeField]
+	[Tooltip("Damage the strike does to each enemy on the field.")]
+	private float ohShitDamage = 100.0f;
+	[SerializeField]
+	[Tooltip("Radius of the strike's explosion on each enemy.")]
+	private float ohShitRadius = 50.0f;
+	[SerializeField]
+	[Tooltip("Sight radius of the drone.")]
+	private float droneSightRadius = 2.0f;
+	
+	private float slowerEndTime = 0.0f;
 	
 	public ConsumableData Consumables {
 		get { return consumables; }
@@ -21,6 +45,13 @@ public class ConsumableController : UnitySingleton<ConsumableController> {
 	
 	public float PulseDuration {
 		get { return this.pulseDuration; }
+	}
+	
+	/// <summary>
+	/// The enemies move slower while the slower runs.
+	/// </summary>
+	public float EnemySpeedMultiplier {
+		get { return Time.time < this.slowerEndTime ? this.slowerSpeedMultiplier : 1.0f; }
 	}
 	
 	#region Saved data
@@ -93,35 +124,82 @@ public class ConsumableController : UnitySingleton<ConsumableController> {
 	/// </summary>
 	public float GetConsumableStat(EConsumable consumable) {
 		switch (consumable) {
+			case EConsumable.Repair:
+				return this.repairHealth;
+			case EConsumable.Reload:
+				return this.reloadAmmoMultiplier;
 			case EConsumable.Pulse:
 				return this.pulseDuration;
+			case EConsumable.Slower:
+				return this.slowerDuration;
 			default:
-				return 0.0f; // TODO(issue 5)
+				return this.ohShitDamage;
 		}
 	}
 	
 	public void ActivateRepairConsumable(bool fromLoot) {
-		// TODO(issue 5)
+		foreach (GameObject baseObject in UnitySingleton<BaseController>.Instance.Bases.Values) {
+			baseObject.GetComponent<BaseObject>().Repair(this.repairHealth);
+		}
+		ConsumableUsed(EConsumable.Repair, fromLoot);
 	}
 	
 	public void ActivateReloadConsumable(bool fromLoot) {
-		// TODO(issue 5)
+		UnitySingleton<WeaponController>.Instance.PerformQuickFullAmmoRegen();
+		ConsumableUsed(EConsumable.Reload, fromLoot);
 	}
 	
+	/// <summary>
+	/// A pulse spreads from the radar: the enemies it reaches show for PulseDuration.
+	/// </summary>
 	public void ActivatePulseConsumable(bool fromLoot) {
-		// TODO(issue 5)
+		Instantiate(Resources.Load("Pulse"), UnitySingleton<RadarController>.Instance.transform.position, Quaternion.identity);
+		ConsumableUsed(EConsumable.Pulse, fromLoot);
 	}
 	
 	public void ActivateSlowerConsumable(bool fromLoot) {
-		// TODO(issue 5)
+		this.slowerEndTime = Time.time + this.slowerDuration;
+		ConsumableUsed(EConsumable.Slower, fromLoot);
 	}
 	
+	/// <summary>
+	/// An explosion on each enemy alive on the field.
+	/// </summary>
 	public void ActivateOhShitConsumable(bool fromLoot) {
-		// TODO(issue 5)
+		EnemyController enemyController = UnitySingleton<EnemyController>.Instance;
+		foreach (GameObject enemy in enemyController.AliveEnemies) {
+			if (enemyController.IsEnemyAlive(enemy)) {
+				UnitySingleton<WeaponController>.Instance.SpawnExplosion(enemy.transform.position, this.ohShitDamage, this.ohShitDamage, this.ohShitRadius);
+			}
+		}
+		ConsumableUsed(EConsumable.OhShit, fromLoot);
 	}
 	
+	/// <summary>
+	/// The drone flies to where its loot was and watches around it until it leaves.
+	/// </summary>
 	public void ActivateDroneConsumable(Vector3 position) {
-		// TODO(issue 5)
+		GameObject drone = (GameObject)Instantiate(Resources.Load("Drone"), position, Quaternion.identity);
+		drone.GetComponent<DroneObject>().SightRadius = this.droneSightRadius;
+		drone.GetComponent<SpawnDroneObject>().Init();
+		RecordConsumableUsed("Drone", true);
+	}
+	
+	/// <summary>
+	/// One of the player's stock is spent unless it comes from loot.
+	/// </summary>
+	private void ConsumableUsed(EConsumable consumable, bool fromLoot) {
+		if (!fromLoot) {
+			AddConsumable(consumable, -1);
+		}
+		RecordConsumableUsed(consumable.ToString(), fromLoot);
+	}
+	
+	private void RecordConsumableUsed(string consumable, bool fromLoot) {
+		GameEvent consumableUsedEvent = new GameEvent("consumableUsed")
+			.AddParam("consumableType", consumable)
+			.AddParam("fromLoot", fromLoot);
+		DDNA.Instance.RecordEvent(consumableUsedEvent);
 	}
 	
 	#endregion

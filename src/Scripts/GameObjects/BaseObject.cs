@@ -61,6 +61,14 @@ public class BaseObject : SightRadiusObject {
     }
 
     /// <summary>
+    /// The repair consumable gives health back, up to the base's most.
+    /// </summary>
+    public void Repair(float amount) {
+        this.health = Mathf.Min(this.health + amount, this.maxHealth);
+        UnitySingleton<WaveController>.Instance.ShowFlyingText(FlyingTextObject.EFlyingTextType.Heal, "+" + Mathf.RoundToInt(amount), this.transform.position, FlyingTextObject.EFlyingTextDirection.Up);
+    }
+
+    /// <summary>
     /// The enemies heading for the base turn to another one.
     /// </summary>
     protected virtual void BaseDestroyed(float value) {

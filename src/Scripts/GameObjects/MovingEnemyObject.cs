@@ -111,8 +111,9 @@ public class MovingEnemyObject : MovingObject {
     }
 
     protected override void MoveObject() {
-        if (Vector3.Distance(this.transform.position, this.targetPosition) > this.speed * Time.deltaTime) {
-            base.MoveObject();
+        float step = this.speed * UnitySingleton<ConsumableController>.Instance.EnemySpeedMultiplier * Time.deltaTime;
+        if (Vector3.Distance(this.transform.position, this.targetPosition) > step) {
+            this.transform.position += this.direction * step;
             return;
         }
 
@@ -191,6 +192,7 @@ public class MovingEnemyObject : MovingObject {
         this.radarObject.Death(DEATH_DURATION);
         this.TurnOffSpecial();
         UnitySingleton<WaveController>.Instance.EnemyKilled(this.score, this.transform.position);
+        UnitySingleton<LootController>.Instance.DropLoot(this.enemyData.enemyType, this.transform.position);
     }
 
     private void TurnOffSpecial() {
