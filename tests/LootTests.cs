@@ -48,11 +48,15 @@ public class LootTests : GameTest
     /// <summary>
     /// A transport plane shot down there; the icon of the loot it drops.
     /// </summary>
+    string droppedLoot;
+
     string ShootDownTransport(float x, float y)
     {
         Enemies.SpawnEnemy(UnitType.TRANSPORT, new Vector3(x, y, 0), true, true);
         Alive.Last(e => e.EnemyData.enemyType == UnitType.TRANSPORT).ReceiveDamage(1000, true);
-        return Regex.Match(Run("wait 1.6", "show Loot"), @"LootImage \[image Loot(\w+)Icon\]").Groups[1].Value;
+        Match dropped = Regex.Match(Run("wait 1.6", "show Loot"), @"(Loot \d+) \[button\]\n +LootImage \[image Loot(Credits|Gold|MatchBoost|Drone)Icon\]");
+        droppedLoot = dropped.Groups[1].Value;
+        return dropped.Groups[2].Value;
     }
 
     /// <summary>
@@ -80,13 +84,13 @@ public class LootTests : GameTest
         {
             Hold(30);
             Assert.InRange(ProductionBar("CITY"), 0.15f, 0.25f);
-            Assert.DoesNotContain("Loot(Clone)", Run("show Loot"));
+            Assert.DoesNotContain("Loot 1", Run("show Loot"));
 
             string produced = Run("wait 7.5", "show Loot", "show CITY");
-            Assert.Contains("Loot(Clone) [button]\n    LootImage [image LootRepairIcon]", produced);
+            Assert.Contains("Loot 1 [button]\n    LootImage [image LootRepairIcon]", produced);
             Assert.DoesNotContain("ConsumablePanel", produced);
 
-            string collected = Run("click Loot(Clone)", "show CITY");
+            string collected = Run("click Loot 1", "show CITY");
             Assert.Contains("ConsumablePanel\n    ConsumableImage [image ConsumableRepairIcon]", collected);
             Assert.InRange(ProductionBar("CITY"), 0.95f, 1.0f);
         }
@@ -103,7 +107,7 @@ public class LootTests : GameTest
         {
             string loot = ShootDownTransport(300, 300);
             drops++;
-            texts[loot] = Run("click Loot(Clone)", "show FlyingTexts");
+            texts[loot] = Run("click " + droppedLoot, "show FlyingTexts");
             if (earned.ContainsKey(loot))
             {
                 earned[loot] += int.Parse(Regex.Match(texts[loot], @"GoldText ""\+(\d+)""").Groups[1].Value);
@@ -117,8 +121,8 @@ public class LootTests : GameTest
         // loot left on the field holds the wave back until it disappears
         ShootDownTransport(300, 300);
         Assert.False(Enemies.HasClearedAllLoot());
-        Assert.Contains("Loot(Clone)", Run("wait 6", "show Loot"));
-        Assert.DoesNotContain("Loot(Clone)", Run("wait 0.5", "show Loot"));
+        Assert.Contains(droppedLoot, Run("wait 6", "show Loot"));
+        Assert.DoesNotContain(droppedLoot, Run("wait 0.5", "show Loot"));
         Assert.True(Enemies.HasClearedAllLoot());
 
         // the battle's earnings are paid when it ends: 50 credits a transport, and the loot
@@ -139,7 +143,7 @@ public class LootTests : GameTest
         // repair: health back to every base, up to its most
         Base(BaseID.CITY).ReceiveDamage(60);
         Produce(BaseID.CITY);
-        string repaired = Run("click Loot(Clone)", "show FlyingTexts");
+        string repaired = Run("click Loot 1", "show FlyingTexts");
         Assert.Equal(140, Base(BaseID.CITY).Health);
         Assert.Contains("DamageText \"+50\"", repaired);
 
@@ -147,13 +151,13 @@ public class LootTests : GameTest
         Run("tap 500 800", "wait 0.6", "tap 520 800");
         Assert.Contains("AmmoValue \"3\"", Run("show ARTILLERY"));
         Produce(BaseID.AMMODEPOT);
-        Assert.Contains("AmmoValue \"13\"", Run("click Loot(Clone)", "wait 2", "show ARTILLERY"));
+        Assert.Contains("AmmoValue \"13\"", Run("click Loot 1", "wait 2", "show ARTILLERY"));
 
         // pulse: from the radar, it shows the enemies it reaches for five seconds, longer than the sweep does
         Enemies.SpawnEnemy(UnitType.HELICOPTER, new Vector3(1850, 100, 0), true, true);
         MovingEnemyObject helicopter = Alive.Last();
         Produce(BaseID.RADARSTATION);
-        Run("click Loot(Clone)", "wait 2");
+        Run("click Loot 1", "wait 2");
         Assert.True(ShowsThroughout(helicopter, 4.5f));
 
         // slower: the enemies move at half their speed
@@ -162,13 +166,13 @@ public class LootTests : GameTest
         float normal = Vector3.Distance(before, helicopter.transform.position);
         Produce(BaseID.JAMMER);
         before = helicopter.transform.position;
-        Run("click Loot(Clone)", "wait 1");
+        Run("click Loot 1", "wait 1");
         Assert.InRange(Vector3.Distance(before, helicopter.transform.position) / normal, 0.45f, 0.55f);
 
         // air strike: an explosion on every enemy on the field
         int enemies = Alive.Count;
         Produce(BaseID.AIRFIELD);
-        string struck = Run("click Loot(Clone)", "wait 0.1", "show Explosions", "show FlyingTexts");
+        string struck = Run("click Loot 1", "wait 0.1", "show Explosions", "show FlyingTexts");
         Assert.Equal(enemies, Regex.Matches(struck, "DamageText \"100\"").Count);
         Assert.True(helicopter.IsDead);
 
@@ -181,9 +185,9 @@ public class LootTests : GameTest
         // drone: where its loot was, it shows the enemies within its sight radius
         while (ShootDownTransport(1700, 950) != "Drone")
         {
-            Run("click Loot(Clone)");
+            Run("click Loot 1");
         }
-        Assert.Contains("Drone(Clone) [sprite Drone at 1700 950]", Run("click Loot(Clone)", "wait 1", "show RadarScanMask"));
+        Assert.Contains("Drone(Clone) [sprite Drone at 1700 950]", Run("click Loot 1", "wait 1", "show RadarScanMask"));
         Enemies.SpawnEnemy(UnitType.HELICOPTER, new Vector3(1780, 1020, 0), true, true);
         Assert.True(ShowsThroughout(Alive.Last(), 4.5f));
 
@@ -226,7 +230,7 @@ public class LootTests : GameTest
         while (values.Count < 3)
         {
             bool isCredits = ShootDownTransport(300, 300) == "Credits";
-            string shown = Run("click Loot(Clone)", "show FlyingTexts");
+            string shown = Run("click " + droppedLoot, "show FlyingTexts");
             if (isCredits)
             {
                 values.Add(int.Parse(Regex.Match(shown, @"GoldText ""\+(\d+)""").Groups[1].Value));
@@ -243,9 +247,9 @@ public class LootTests : GameTest
         Run("wait 1", "click Operation 1", "wait 1");
         while (ShootDownTransport(300, 300) != "MatchBoost")
         {
-            Run("click Loot(Clone)", "wait 2");
+            Run("click Loot 1", "wait 2");
         }
-        Run("click Loot(Clone)", "wait 2");
+        Run("click Loot 1", "wait 2");
 
         // the artillery's 10 air damage, half again, and halved off the explosion's centre
         Enemies.SpawnEnemy(UnitType.HELICOPTER, new Vector3(760, 560, 0), true, true);

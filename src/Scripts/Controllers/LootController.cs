@@ -28,6 +28,7 @@ public class LootController : UnitySingleton<LootController> {
 		}
 		GameObject newLoot = (GameObject)Instantiate(Resources.Load("Loot"));
 		newLoot.transform.parent = this.lootContainer.transform;
+		newLoot.name = "Loot " + this.lootContainer.transform.childCount;
 		return newLoot;
 	}
 	
