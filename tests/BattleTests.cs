@@ -13,12 +13,8 @@ using static GameUtils;
 /// </summary>
 public class BattleTests : GameTest
 {
-    static EnemyController Enemies => UnitySingleton<EnemyController>.Instance;
-    static WaveController Waves => UnitySingleton<WaveController>.Instance;
     static WeaponController Weapons => UnitySingleton<WeaponController>.Instance;
     static bool InBattle => SceneManager.GetActiveScene().name == FlowStateController.BATTLE_SCENE;
-    static List<MovingEnemyObject> Alive => Enemies.AliveEnemies.Select(e => e.GetComponent<MovingEnemyObject>()).Where(e => !e.IsDead).ToList();
-    static BaseObject Base(BaseID baseID) => UnitySingleton<BaseController>.Instance.Bases[baseID].GetComponent<BaseObject>();
 
     /// <summary>
     /// The player taps the first enemy alive every half second, until the battle ends or the time is up.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,11 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+    protected static EnemyController Enemies => UnitySingleton<EnemyController>.Instance;
+    protected static WaveController Waves => UnitySingleton<WaveController>.Instance;
+    protected static List<MovingEnemyObject> Alive => Enemies.AliveEnemies.Select(e => e.GetComponent<MovingEnemyObject>()).Where(e => !e.IsDead).ToList();
+    protected static BaseObject Base(GameUtils.BaseID baseID) => UnitySingleton<BaseController>.Instance.Bases[baseID].GetComponent<BaseObject>();
+
     protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "radar-tests", Guid.NewGuid().ToString("N"));
 
     protected GameTest()

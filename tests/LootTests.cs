@@ -14,11 +14,7 @@ using static GameUtils;
 /// </summary>
 public class LootTests : GameTest
 {
-    static EnemyController Enemies => UnitySingleton<EnemyController>.Instance;
-    static WaveController Waves => UnitySingleton<WaveController>.Instance;
     static CurrencyController Currency => UnitySingleton<CurrencyController>.Instance;
-    static List<MovingEnemyObject> Alive => Enemies.AliveEnemies.Select(e => e.GetComponent<MovingEnemyObject>()).Where(e => !e.IsDead).ToList();
-    static BaseObject Base(BaseID baseID) => UnitySingleton<BaseController>.Instance.Bases[baseID].GetComponent<BaseObject>();
 
     /// <summary>
     /// Every consumable unlocked, as a player who has reached their levels.
