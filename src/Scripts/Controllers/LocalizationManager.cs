@@ -27,11 +27,8 @@ public class LocalizationManager : UnitySingleton<LocalizationManager> {
 		get { return UnitySingleton<SettingsController>.Instance.Settings.language; }
 		set {
 			UnitySingleton<SettingsController>.Instance.Settings.language = value;
+			// every LocalizedText shows the new language from its next update
 			UnitySingleton<SettingsController>.Instance.SaveSettings();
-			
-			foreach (LocalizedText localizedText in FindObjectsOfType<LocalizedText>()) {
-				localizedText.Refresh();
-			}
 		}
 	}
 	

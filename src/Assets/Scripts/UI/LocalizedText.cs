@@ -46,7 +46,7 @@ public class LocalizedText : MonoBehaviour
         Refresh();
     }
 
-    // A text inactive when the language changed shows the new language once active again.
+    // A text shows a new language from its next update, or once active again if it was hidden.
     private void Update()
     {
         if (this.shownLanguage != UnitySingleton<LocalizationManager>.Instance.CurrentLanguage)
@@ -55,7 +55,7 @@ public class LocalizedText : MonoBehaviour
         }
     }
 
-    public void Refresh()
+    private void Refresh()
     {
         LocalizationManager localizationManager = UnitySingleton<LocalizationManager>.Instance;
         this.shownLanguage = localizationManager.CurrentLanguage;
