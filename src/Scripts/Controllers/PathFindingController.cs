@@ -27,6 +27,12 @@ public class PathFindingController : UnitySingleton<PathFindingController> {
 		this.startNodes = new List<PathNode>();
 		this.endNodes = new List<PathNode>();
 		foreach (PathNode node in FindObjectsOfType<PathNode>()) {
+			// a connection goes either way
+			foreach (PathNode other in node.ConnectedNodes) {
+				if (!other.ConnectedNodes.Contains(node)) {
+					other.ConnectedNodes.Add(node);
+				}
+			}
 			if (node.NodeType == PathNode.PathNodeType.START) {
 				this.startNodes.Add(node);
 			} else if (node.NodeType == PathNode.PathNodeType.END) {
@@ -46,6 +52,7 @@ public class PathFindingController : UnitySingleton<PathFindingController> {
 	/// The shortest path from start to end over the nodes' connections (either way), both included; null when there is none.
 	/// </summary>
 	public List<PathNode> FindPath(PathNode start, PathNode end) {
+		FindNodes();
 		Dictionary<PathNode, float> distances = new Dictionary<PathNode, float>();
 		Dictionary<PathNode, PathNode> previous = new Dictionary<PathNode, PathNode>();
 		List<PathNode> open = new List<PathNode>();
@@ -64,7 +71,10 @@ public class PathFindingController : UnitySingleton<PathFindingController> {
 				break;
 			}
 			
-			foreach (PathNode neighbour in GetNeighbours(current)) {
+			foreach (PathNode neighbour in current.ConnectedNodes) {
+				if (!neighbour) {
+					continue;
+				}
 				float distance = distances[current] + Vector3.Distance(current.transform.position, neighbour.transform.position);
 				if (!distances.ContainsKey(neighbour) || distance < distances[neighbour]) {
 					distances[neighbour] = distance;
@@ -85,20 +95,5 @@ public class PathFindingController : UnitySingleton<PathFindingController> {
 		}
 		path.Insert(0, start);
 		return path;
-	}
-	
-	private List<PathNode> GetNeighbours(PathNode node) {
-		List<PathNode> neighbours = new List<PathNode>();
-		foreach (PathNode other in node.ConnectedNodes) {
-			if (other) {
-				neighbours.Add(other);
-			}
-		}
-		foreach (PathNode other in FindObjectsOfType<PathNode>()) {
-			if (other.ConnectedNodes.Contains(node) && !neighbours.Contains(other)) {
-				neighbours.Add(other);
-			}
-		}
-		return neighbours;
 	}
 }
