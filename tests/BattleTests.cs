@@ -133,9 +133,10 @@ public class BattleTests : GameTest
             "click WeaponSelectionPanel/RAILGUN", "wait 1");
 
         Vector3 target = new Vector3(1500, 900, 0);
-        foreach ((string weapon, int explosions) in new[] { ("ROCKETS", 5), ("LASER", 1), ("MISSILE", 1), ("RAILGUN", 1) })
+        foreach ((string weapon, int explosions, string projectile) in new[] { ("ROCKETS", 5, "RocketOne"), ("LASER", 1, "LaserOne"), ("MISSILE", 1, "MissileOne"), ("RAILGUN", 1, "RailgunOne") })
         {
             Run("click " + weapon + "/WeaponCanvas/WeaponButton", "wait 0.6", "tap 1500 900");
+            Assert.Contains(projectile + "(Clone) [sprite " + projectile + " at", Run("wait 0.1", "show"));
             int exploded = 0;
             for (int i = 0; i < 40; i++)
             {
@@ -277,14 +278,13 @@ public class BattleTests : GameTest
         // jammed, the sweep shows blips where the enemies are, not the enemies
         Enemies.SpawnEnemy(UnitType.ECMPLANE, Vector3.zero, true, false);
         Assert.Contains("AlertField \"Radar jammed!\"", Run("show AlertField"));
-        var blips = new HashSet<GameObject>();
+        bool blipShown = false;
         for (int i = 0; i < 60; i++)
         {
-            Run("wait 0.1");
-            blips.UnionWith(GameObject.Find("JammedBlips").GetComponentsInChildren<SpawnJammedBlipObject>().Select(b => b.gameObject));
+            blipShown |= Run("wait 0.1", "show JammedBlips").Contains("JammedBlip(Clone) [sprite JammedBlip at");
             Assert.False(Alive.Single(e => e.EnemyData.enemyType == UnitType.ECMPLANE).GetComponent<SpriteRenderer>().enabled);
         }
-        Assert.NotEmpty(blips);
+        Assert.True(blipShown);
 
         foreach (MovingEnemyObject boss in Alive.Where(e => IsBossUnit(e.EnemyData.enemyType)))
         {
@@ -357,6 +357,9 @@ public class BattleTests : GameTest
         Assert.Contains("UnlockedItemText \"Reload unlocked!\"", menu);
         Assert.True(Weapons.IsWeaponUnlocked(BaseID.FLAK));
         Assert.True(UnitySingleton<ConsumableController>.Instance.IsConsumableUnlocked(EConsumable.Reload));
-        Assert.Contains("Operation 3 [button]", Run("click ContinueButton", "click PlayButton", "show OperationList"));
+        // back leaves the popup as Continue does; the quit popup comes after it
+        Assert.Contains("TextWeaponName \"FLAK\"", Run("back", "show UpgradesFolder"));
+        Assert.Contains("QuitInfoPanel \"Quit the game?\"", Run("back", "show QuitInfoPanel"));
+        Assert.Contains("Operation 3 [button]", Run("click AbortQuitInfoButton", "click PlayButton", "show OperationList"));
     }
 }

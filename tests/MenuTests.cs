@@ -61,6 +61,9 @@ public class MenuTests : GameTest
 
         Assert.Contains("textUpgradeLevel \"Lv. 1\"", upgraded);
         Assert.Contains("cardsQty \"Cards 0/4\"", upgraded);
+        Assert.Contains("SliderWeaponRank [slider 1]", Run("show SliderWeaponRank"));
+        UnitySingleton<UpgradeController>.Instance.WeaponUpgrades[GameUtils.BaseID.ARTILLERY][GameUtils.EWeaponUpgrade.AIR] = 6;
+        Assert.Contains("SliderWeaponRank [slider 7]", Run("click ArtilleryButton", "show SliderWeaponRank"));
         Assert.Equal(450, Credits);
         Assert.Equal(1, UnitySingleton<UpgradeController>.Instance.GetWeaponUpgradeLevel(GameUtils.BaseID.ARTILLERY, GameUtils.EWeaponUpgrade.GROUND));
     }
@@ -130,6 +133,9 @@ public class MenuTests : GameTest
         string set = Run("wait 1", "click OptionsButton", "set LanguageSelector 2", "set MusicSlider 0.5", "set SoundSlider 0.25", "set DragAndReleaseToggle on",
             "set QualityToggle on", "click CreditsButton", "show CreditsPopup", "click CreditsBackButton", "click GPGSButton", "wait 0.3", "show OptionsSubFolder");
         Assert.Contains("CreditsBackButton [button] \"Zurück\"", set);
+        Assert.Contains("Text \"Tägliche Herausforderung\"", Run("click PlayButton", "click EventsButton", "show EventList", "click OptionsButton"));
+        AudioSource music = UnitySingleton<AudioManager>.Instance.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying && music.clip && music.volume == 0.5f);
         Assert.Equal(0.25f, UnitySingleton<AudioManager>.Instance.GetSoundVolume());
         Assert.Contains(DDNA.Instance.RecordedEvents, e => e.Name == "showCredits");
 
@@ -144,6 +150,16 @@ public class MenuTests : GameTest
         }
         Assert.Contains("NormalToggle [toggle off]", restarted);
         Assert.Contains("error: show CreditsPopup: no such object", restarted);
+        // the graphics toggles are one choice
+        foreach ((string toggle, int value) in new[] { ("Performance", 0), ("Normal", 1), ("Quality", 2) })
+        {
+            string shown = Run("set " + toggle + "Toggle on", "wait 0.1", "show OptionsSubFolder");
+            foreach (string other in new[] { "Performance", "Normal", "Quality" })
+            {
+                Assert.Contains(other + "Toggle [toggle " + (other == toggle ? "on]" : "off]"), shown);
+            }
+            Assert.Contains("\"graphicSetting\": " + value, SavedFile("settings1_30.json"));
+        }
         Assert.Contains("GPGSButton [button] \"Bei Google Play anmelden\"", Run("click GPGSButton", "wait 0.3", "show GPGSButton"));
         Start();
         Assert.Contains("\"Bei Google Play anmelden\"", Run("wait 1", "click OptionsButton", "show GPGSButton"));

@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI and UnityEngine.EventSystems: only the members the game calls, doing plainly what Unity does; nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -180,7 +181,20 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool m_IsOn;
+        ToggleGroup m_Group;
 
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set
+            {
+                m_Group?.toggles.Remove(this);
+                m_Group = value;
+                m_Group?.toggles.Add(this);
+            }
+        }
+
+        // As Unity: turning a toggle of a group on turns the group's others off first.
         public bool isOn
         {
             get => m_IsOn;
@@ -189,10 +203,25 @@ namespace UnityEngine.UI
                 if (m_IsOn != value)
                 {
                     m_IsOn = value;
+                    if (value && m_Group)
+                    {
+                        foreach (Toggle other in m_Group.toggles)
+                        {
+                            if (other != this)
+                            {
+                                other.isOn = false;
+                            }
+                        }
+                    }
                     onValueChanged.Invoke(value);
                 }
             }
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
     }
 
     public class Dropdown : Selectable

@@ -16,6 +16,8 @@ public class AudioManager : UnitySingleton<AudioManager> {
 		this.musicSource = gameObject.AddComponent<AudioSource>();
 		this.musicSource.loop = true;
 		this.musicSource.volume = GetMusicVolumeJSON();
+		this.musicSource.clip = (AudioClip)Resources.Load("Sounds/Music", typeof(AudioClip));
+		this.musicSource.Play();
 		this.soundSource = gameObject.AddComponent<AudioSource>();
 		this.soundSource.volume = GetSoundVolumeJSON();
 	}

@@ -197,7 +197,7 @@ public class ChallengeController : UnitySingleton<ChallengeController> {
 		GameObject item = (GameObject)Instantiate(Resources.Load("ChallengeListItem"));
 		item.name = itemName;
 		item.transform.SetParent(list.transform, false);
-		item.GetComponentInChildren<Text>().text = UnitySingleton<LocalizationManager>.Instance.GetLocalizedString(challenge.nameID);
+		item.GetComponentInChildren<LocalizedText>().LocalizedTextID = challenge.nameID;
 		item.GetComponent<Button>().onClick.AddListener(action);
 	}
 	

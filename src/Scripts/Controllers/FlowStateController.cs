@@ -62,7 +62,9 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 	
 	private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
 		if (mode == LoadSceneMode.Single && scene.name == MENU_SCENE) {
-			RegisterBackButton(ShowQuitInfoPanel);
+			// under the popups that the menu's other sceneLoaded handlers may have opened
+			this.backButtonCallbacks.Remove(ShowQuitInfoPanel);
+			this.backButtonCallbacks.Insert(0, ShowQuitInfoPanel);
 		}
 	}
 	
