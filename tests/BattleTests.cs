@@ -227,6 +227,7 @@ public class BattleTests : GameTest
         {
             Run("wait 0.1");
         }
+        Assert.True(!enemy.IsDead && enemy.gameObject.activeSelf);
         for (int i = 0; i < 20 && !enemy.IsDead && enemy.gameObject.activeSelf; i++)
         {
             Assert.True(sprite.enabled);
@@ -334,7 +335,8 @@ public class BattleTests : GameTest
         Assert.False(InBattle);
         string menu = Run("wait 1", "show OperationList");
         Assert.Contains("Operation 2 [button]", menu);
-        Assert.True(UnitySingleton<CurrencyController>.Instance.Credits > 500);
+        // the kills pay their scores, six infantry at 10 and a tank at 25, and the two kills that shared a shell 10 more each
+        Assert.Equal(500 + 6 * 10 + 25 + 2 * 10, UnitySingleton<CurrencyController>.Instance.Credits);
         Assert.Contains("\"operationID\": 1", SavedFile("operations1_29.json"));
         Assert.Contains("\"completed\": true", SavedFile("challenges1_21.json"));
         Assert.Contains("\"credits\": " + UnitySingleton<CurrencyController>.Instance.Credits, SavedFile("currency1_21.json"));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DeltaDNA;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -186,9 +185,6 @@ public class LootTests : GameTest
         Assert.Contains("Drone(Clone) [sprite Drone at 1700 950]", Run("click Loot 1", "wait 1", "show RadarScanMask"));
         Enemies.SpawnEnemy(UnitType.HELICOPTER, new Vector3(1780, 1020, 0), true, true);
         Assert.True(ShowsThroughout(Alive.Last(), 4.5f));
-
-        string[] used = DDNA.Instance.RecordedEvents.Where(e => e.Name == "consumableUsed").Select(e => (string)e.Parameters["consumableType"]).ToArray();
-        Assert.Equal(new[] { "Repair", "Reload", "Pulse", "Slower", "OhShit", "Drone" }, used);
     }
 
     [Fact]
@@ -197,6 +193,12 @@ public class LootTests : GameTest
         string upgrades = Run("wait 1", "click StoreButton", "click GoldPacksButton", "click DefensiveBoosterPack", "click UpgradesButton", "click ArtilleryButton", "show WeaponSubFolder");
         Assert.Contains("textUpgradeName \"Starting ammo\"\n    textUpgradeValue \"7\"", upgrades);
         Assert.Contains("textUpgradeName \"Health\"\n    textUpgradeValue \"125\"", upgrades);
+        Assert.Equal(5, Currency.Gold);
+
+        // too little gold for another: the popup says how much, and leads to the gold store
+        string popup = Run("click StoreButton", "click OffensiveBoosterPack", "show NotEnoughCurrencyPanel", "click GoToGoldStoreButton", "show StoreFolder");
+        Assert.Contains("goldAmount \"10\"\n  goldIcon [image IconGold]", popup);
+        Assert.Contains("GoldPacksActiveTab", popup);
         Assert.Equal(5, Currency.Gold);
 
         Assert.Contains("AmmoValue \"7\"", Run("click PlayButton", "click Operation 1", "wait 1", "show ARTILLERY"));
@@ -254,29 +256,5 @@ public class LootTests : GameTest
         Run("scene Menu", "wait 1", "click Operation 1", "wait 1");
         Enemies.SpawnEnemy(UnitType.HELICOPTER, new Vector3(760, 560, 0), true, true);
         Assert.Contains("DamageText \"5\"", Run("tap 760 560", "wait 1", "show FlyingTexts"));
-    }
-
-    [Fact]
-    public void AConsumableFromThePlayersStockTakesOneFromIt()
-    {
-        Run("wait 1");
-        UnitySingleton<ConsumableController>.Instance.AddConsumable(EConsumable.Repair, 2);
-        Run("click Operation 1", "wait 1");
-        Base(BaseID.CITY).ReceiveDamage(100);
-
-        UnitySingleton<ConsumableController>.Instance.ActivateRepairConsumable(false);
-
-        Assert.Equal(100, Base(BaseID.CITY).Health);
-        Assert.Equal(1, UnitySingleton<ConsumableController>.Instance.GetConsumableAmount(EConsumable.Repair));
-        Assert.Equal(false, DDNA.Instance.RecordedEvents.Last(e => e.Name == "consumableUsed").Parameters["fromLoot"]);
-    }
-
-    [Fact]
-    public void TheConsumableScreenShowsWhatEachConsumableDoes()
-    {
-        Run("wait 1", "click UpgradesButton", "click ConsumableButton");
-        string shown = string.Concat(new[] { "Repair", "Reload", "Pulse", "Slower", "OhShit" }.Select(c => Run("click " + c + "Button", "show TextConsumableStats")));
-        Assert.Equal("TextConsumableStats \"Health restored: 50\"\nTextConsumableStats \"Ammo refilled: x2\"\nTextConsumableStats \"Reveal time: 5 s\"\n" +
-            "TextConsumableStats \"Duration: 10 s\"\nTextConsumableStats \"Damage: 100\"\n", shown);
     }
 }

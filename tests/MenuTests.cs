@@ -116,13 +116,15 @@ public class MenuTests : GameTest
     public void ConsumableScreenShowsEachConsumableWithItsLock()
     {
         Run("wait 1", "click UpgradesButton", "click ConsumableButton");
-        foreach (string consumable in new[] { "Repair", "Reload", "Pulse", "Slower", "OhShit" })
+        foreach ((string consumable, string stats) in new[] { ("Repair", "Health restored: 50"), ("Reload", "Ammo refilled: x2"), ("Pulse", "Reveal time: 5 s"),
+            ("Slower", "Duration: 10 s"), ("OhShit", "Damage: 100") })
         {
-            Assert.Contains("TextConsumableQty \"x 0\"", Run("click " + consumable + "Button", "show ConsumableSubFolder"));
+            string shown = Run("click " + consumable + "Button", "show ConsumableSubFolder");
+            Assert.Contains("TextConsumableQty \"x 0\"", shown);
+            Assert.Contains("TextConsumableStats \"" + stats + "\"", shown);
         }
         string pulse = Run("click PulseButton", "show ConsumableSubFolder");
         Assert.Contains("TextConsumableName \"PULSE\"\n  TextConsumableDesc \"A radar pulse reveals every enemy it reaches.\"", pulse);
-        Assert.Contains("TextConsumableStats \"Reveal time: 5 s\"", pulse);
         Assert.Contains("UnlockLvlText \"Unlocks at sector 4\"", pulse);
         Assert.DoesNotContain("ConsumableLockedContainer", Run("click RepairButton", "show ConsumableSubFolder"));
     }
@@ -222,19 +224,6 @@ public class MenuTests : GameTest
 
         Assert.Contains("prefab_upgradeInfo (1) [button, disabled]", max);
         Assert.Contains("cardsQty \"MAX\"", max);
-    }
-
-    [Fact]
-    public void BoosterPacksAreBoughtWithGold()
-    {
-        Run("wait 1", "click StoreButton", "click GoldPacksButton", "click CreditsBoosterPack");
-        Assert.Equal(10, Gold);
-
-        string popup = Run("click OffensiveBoosterPack", "show NotEnoughCurrencyPanel", "click GoToGoldStoreButton", "show StoreFolder");
-
-        Assert.Contains("goldAmount \"5\"\n  goldIcon [image IconGold]", popup);
-        Assert.Contains("GoldPacksActiveTab", popup);
-        Assert.Equal(10, Gold);
     }
 
     [Fact]

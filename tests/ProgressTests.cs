@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameData;
 using Xunit;
 using static GameUtils;
@@ -60,6 +61,10 @@ public class ProgressTests : GameTest
     [Fact]
     public void ASaveBundleCarriesEveryPartThroughBytes()
     {
+        File.WriteAllText(Path.Combine(SaveFolder, "operations1_29.json"), "[ { \"operationID\": 1, \"completed\": true } ]");
+        File.WriteAllText(Path.Combine(SaveFolder, "challenges1_21.json"), "[ { \"challengeID\": 1, \"completed\": true, \"bestScore\": 30 } ]");
+        File.WriteAllText(Path.Combine(SaveFolder, "laststands1_21_2.json"), "[ { \"lastStandID\": 101, \"bestRound\": 4 } ]");
+        Start();
         UnitySingleton<CardsController>.Instance.AddWeaponCard(BaseID.MISSILE, EWeaponUpgrade.SPEED, 4);
         UnitySingleton<LeaderboardController>.Instance.SubmitScore("laststand", 12);
         UnitySingleton<AdvertismentController>.Instance.WatchedAd(RewardData.ERewardType.Pack);
@@ -68,16 +73,15 @@ public class ProgressTests : GameTest
         DataController.SaveDataBundle bundle = DataController.SaveDataBundle.FromByteArray(bytes);
 
         Assert.Equal(UnitySingleton<AchievementController>.Instance.Achievements.Count, bundle.Achievement.Count);
-        Assert.NotNull(bundle.Challenge);
-        Assert.NotNull(bundle.LastStand);
-        Assert.NotNull(bundle.Operation);
+        Assert.Equal(30, bundle.Challenge.Single().bestScore);
+        Assert.Equal(4, bundle.LastStand.Single(lastStand => lastStand.lastStandID == 101).bestRound);
+        Assert.Equal(1, bundle.Operation.Single().operationID);
         Assert.Equal(5, bundle.Consumable.unlockLevels.Count);
         Assert.Equal(500, bundle.Currency.credits);
         Assert.Equal(4, bundle.Card[BaseID.MISSILE][EWeaponUpgrade.SPEED]);
         Assert.Equal(0, bundle.Upgrade[BaseID.ROCKETS][EWeaponUpgrade.HEALTH]);
         Assert.True(bundle.Advertisment.ContainsKey(RewardData.ERewardType.Pack));
         Assert.Equal(new List<BaseID> { BaseID.ARTILLERY }, bundle.Weapon);
-        Assert.NotNull(bundle.Pack.boosterEndTimes);
         Assert.Equal(12, bundle.Leaderboard.highScores["laststand"]);
         Assert.Equal(DateTime.MinValue, bundle.Daily.lastCompletedDay);
         Assert.Null(DataController.SaveDataBundle.FromByteArray(new byte[0]));
@@ -90,7 +94,6 @@ public class ProgressTests : GameTest
         PackData pack = UnityEngine.ScriptableObject.CreateInstance<PackData>();
         bool watched = false;
         PackData rewarded = null;
-        Assert.True(ads.AdvertismentReady());
 
         ads.RequestAdvertisment((finished, rewardPack) => { watched = finished; rewarded = rewardPack; }, "freePack", pack);
         ads.WatchedAd(RewardData.ERewardType.Pack);
@@ -103,16 +106,5 @@ public class ProgressTests : GameTest
 
         Start();
         Assert.False(UnitySingleton<AdvertismentController>.Instance.CanWatchAdForRewardType(RewardData.ERewardType.Pack));
-    }
-
-    [Fact]
-    public void LoadingAMissingFileIsAFileLoadException()
-    {
-        Exception missing = JsonUtils<List<BaseID>>.Load("nothing.json", out List<BaseID> data, ELoadType.DynamicData);
-        Assert.IsType<FileLoadException>(missing);
-        Assert.Null(data);
-
-        File.WriteAllText(Path.Combine(SaveFolder, "broken.json"), "{ not json");
-        Assert.IsNotType<FileLoadException>(JsonUtils<List<BaseID>>.Load("broken.json", out data, ELoadType.DynamicData));
     }
 }

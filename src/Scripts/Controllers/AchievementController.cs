@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using static GameUtils;
-using DeltaDNA;
 
 public class AchievementController : UnitySingleton<AchievementController> {
 	
@@ -69,10 +68,6 @@ public class AchievementController : UnitySingleton<AchievementController> {
 				achievement.progress = achievementData.goal;
 				achievement.completed = true;
 				achievement.isNew = true;
-				
-				GameEvent gameEvent = new GameEvent("achievementCompleted")
-					.AddParam("achievementID", achievement.achievementID);
-				DDNA.Instance.RecordEvent(gameEvent);
 			}
 		}
 		SaveAchievements(DataController.SAVEPRIORITY.QUEUE);

@@ -52,7 +52,7 @@ public class CardsController : UnitySingleton<CardsController> {
 	}
 	
 	public void RemoveWeaponCard(BaseID weaponID, EWeaponUpgrade upgrade, int amount) {
-		weaponCards[weaponID][upgrade] = Mathf.Max(weaponCards[weaponID][upgrade] - amount, 0);
+		weaponCards[weaponID][upgrade] -= amount;
 		SaveWeaponCards(DataController.SAVEPRIORITY.QUEUE);
 	}
 }

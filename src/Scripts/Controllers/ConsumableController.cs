@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using static GameUtils;
-using DeltaDNA;
 
 public class ConsumableController : UnitySingleton<ConsumableController> {
 	
@@ -182,7 +181,6 @@ public class ConsumableController : UnitySingleton<ConsumableController> {
 		GameObject drone = (GameObject)Instantiate(Resources.Load("Drone"), position, Quaternion.identity);
 		drone.GetComponent<DroneObject>().SightRadius = this.droneSightRadius;
 		drone.GetComponent<SpawnDroneObject>().Init();
-		RecordConsumableUsed("Drone", true);
 	}
 	
 	/// <summary>
@@ -192,14 +190,6 @@ public class ConsumableController : UnitySingleton<ConsumableController> {
 		if (!fromLoot) {
 			AddConsumable(consumable, -1);
 		}
-		RecordConsumableUsed(consumable.ToString(), fromLoot);
-	}
-	
-	private void RecordConsumableUsed(string consumable, bool fromLoot) {
-		GameEvent consumableUsedEvent = new GameEvent("consumableUsed")
-			.AddParam("consumableType", consumable)
-			.AddParam("fromLoot", fromLoot);
-		DDNA.Instance.RecordEvent(consumableUsedEvent);
 	}
 	
 	#endregion

@@ -61,13 +61,13 @@ public class CurrencyController : UnitySingleton<CurrencyController> {
 	}
 	
 	public void ModifyCreditsAmount(int amount, CreditsSource source, DataController.SAVEPRIORITY priority) {
-		currency.credits = Mathf.Max(currency.credits + amount, 0);
+		currency.credits += amount;
 		SaveCurrencies(priority);
 		RecordCurrencyEvent("credits", amount, source.ToString());
 	}
 	
 	public void ModifyGoldAmount(int amount, GoldSource source, DataController.SAVEPRIORITY priority) {
-		currency.gold = Mathf.Max(currency.gold + amount, 0);
+		currency.gold += amount;
 		SaveCurrencies(priority);
 		RecordCurrencyEvent("gold", amount, source.ToString());
 	}

@@ -113,10 +113,6 @@ public class FlowStateController : UnitySingleton<FlowStateController> {
 	public void OnAuthenticationCallbackAndroid(bool success) {
 		Debug.Log("FlowStateController: Google Play sign-in " + (success ? "succeeded" : "failed"));
 		SaveSignedIn(success);
-		
-		GameEvent gameEvent = new GameEvent("gpgsAuthentication")
-			.AddParam("success", success);
-		DDNA.Instance.RecordEvent(gameEvent);
 	}
 	
 	private void SaveSignedIn(bool signedIn) {
