@@ -359,8 +359,8 @@ public class BattleTests : GameTest
         Assert.Contains("UnlockedItemText \"Reload unlocked!\"", menu);
         Assert.True(Weapons.IsWeaponUnlocked(BaseID.FLAK));
         Assert.True(UnitySingleton<ConsumableController>.Instance.IsConsumableUnlocked(EConsumable.Reload));
-        // back leaves the popup as Continue does; the quit popup comes after it
-        Assert.Contains("TextWeaponName \"FLAK\"", Run("back", "show UpgradesFolder"));
+        // back leaves the popup for the newest unlock, as Continue does; the quit popup comes after it
+        Assert.Contains("TextConsumableName \"RELOAD\"", Run("back", "show UpgradesFolder"));
         Assert.Contains("QuitInfoPanel \"Quit the game?\"", Run("back", "show QuitInfoPanel"));
         Assert.Contains("Operation 3 [button]", Run("click AbortQuitInfoButton", "click PlayButton", "show OperationList"));
     }

@@ -22,6 +22,9 @@ public class ProgressTests : GameTest
         Assert.Contains("\"credits\": 500", SavedFile("currency1_21.json"));
         Run("wait 4");
         Assert.Contains("\"credits\": 380", SavedFile("currency1_21.json"));
+        // each save adds the time played since the one before it
+        TimeSpan played = TimeSpan.Parse((string)Newtonsoft.Json.Linq.JObject.Parse(SavedFile("localinfo1_29.json"))["TotalPlayedTime"]);
+        Assert.InRange(played.TotalSeconds, 10, UnityEngine.Time.realtimeSinceStartup);
 
         Start();
         Assert.Equal(380, UnitySingleton<CurrencyController>.Instance.Credits);

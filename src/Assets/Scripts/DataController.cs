@@ -323,6 +323,7 @@ public class DataController : UnitySingleton<DataController>
   private static float maxQueueTimer = 0.0f;
   private const float LOCAL_SAVE_MAX_INTERVAL = 60.0f;
   private const float LOCAL_SAVE_QUEUE_INTERVAL = 5.0f;
+  private static int savedPlayedSeconds = 0;
 
   public enum SAVEPRIORITY
   {
@@ -503,7 +504,9 @@ public class DataController : UnitySingleton<DataController>
       return;
     }
 
-    UpdateLocalInfo(DateTime.UtcNow, localInfo.TotalPlayedTime.Add(new TimeSpan(0, 0, (int)Time.realtimeSinceStartup)));
+    int playedSeconds = (int)Time.realtimeSinceStartup;
+    UpdateLocalInfo(DateTime.UtcNow, localInfo.TotalPlayedTime.Add(new TimeSpan(0, 0, playedSeconds - savedPlayedSeconds)));
+    savedPlayedSeconds = playedSeconds;
 
     isSaving = true;
 

@@ -618,6 +618,12 @@ public class EnemyController : UnitySingleton<EnemyController>
 
                     int rand = Random.Range(0, endNodes.Count);
                     enemyMovingObject.Path = PathFindingController.Instance.FindPath(start, endNodes[rand]);
+                    if (overrideStartPosition != Vector3.zero)
+                    {
+                        // the new start node only served to find the path: unlink and remove it
+                        start.ConnectedNodes[0].ConnectedNodes.Remove(start);
+                        Destroy(start.gameObject);
+                    }
                 }
                 break;
             case EMovementType.FollowPathToExit:

@@ -47,7 +47,7 @@ public class RocketObject : MovingWeaponObject {
         else {
             this.originalPosition += this.direction * Time.deltaTime * this.speed;
 
-            float distanceFromStart = Vector3.Magnitude(this.transform.position - this.startPosition);
+            float distanceFromStart = Vector3.Magnitude(this.originalPosition - this.startPosition);
             float sinRotation = this.roatationPerUnit * distanceFromStart;
             
             this.lastPosition = this.transform.position;

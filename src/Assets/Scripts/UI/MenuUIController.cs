@@ -814,6 +814,10 @@ public class MenuUIController : UnitySingleton<MenuUIController>
             {
                 valueText.color = GameUtils.COLOR_STAT_BOOSTED;
             }
+            else
+            {
+                valueText.color = Color.white;
+            }
 
             GameUtils.GetChildGameObject(prefab, "textUpgradeLevel", false).GetComponent<Text>().text = "Lv. " + currentLvl;
 
@@ -1125,6 +1129,7 @@ public class MenuUIController : UnitySingleton<MenuUIController>
         unlockedItemText.text = GameUtils.GetConsumableLocalizedName(consumableID) + " " + UnitySingleton<LocalizationManager>.Instance.GetLocalizedString(LocalizationManager.CONSUMABLE_UNLOCKED_TEXT);
 
         selectedConsumableID = consumableID;
+        selectedWeaponID = GameUtils.BaseID.ARTILLERY;
     }
 
     void HideUnlockedItemPopup()
