@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 using Newtonsoft.Json;
 
-using IxveVik.HyperCasual.Utilities;
-
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
