@@ -197,10 +197,10 @@ public class EnemyController : UnitySingleton<EnemyController>
         spawnContainer = new GameObject("Spawns");
         jammedBlipContainer = new GameObject("JammedBlips");
 
-        var gameObject = GameObject.Find("RadarScanMask");
-        enemyContainer.transform.parent = gameObject.transform;
-        spawnContainer.transform.parent = gameObject.transform;
-        jammedBlipContainer.transform.parent = gameObject.transform;
+        var radarScanMask = GameObject.Find("RadarScanMask");
+        enemyContainer.transform.parent = radarScanMask.transform;
+        spawnContainer.transform.parent = radarScanMask.transform;
+        jammedBlipContainer.transform.parent = radarScanMask.transform;
 
         alertField = GameObject.Find("AlertField").GetComponent<Text>();
         alertField.enabled = false;

@@ -139,12 +139,12 @@ public class RadarObject : MonoBehaviour {
         }  
 
         // Sets the alpha value of the child ParticleSystems to reflect transparency
-        ParticleSystem[] childpsSystems = GetComponentsInChildren<ParticleSystem>();
-        for (int i = 0; i < childpsSystems.Length; i++)
+        ParticleSystem[] childParticleSystems = GetComponentsInChildren<ParticleSystem>();
+        for (int i = 0; i < childParticleSystems.Length; i++)
         {
-            Color newColor = childpsSystems[i].startColor;
+            Color newColor = childParticleSystems[i].startColor;
             newColor.a = value;
-            childpsSystems[i].startColor = newColor;
+            childParticleSystems[i].startColor = newColor;
         }
 
     }

@@ -5,7 +5,7 @@ public class RocketObject : MovingWeaponObject {
     private int swings;
     [SerializeField] private int maxSwings = 7;
     private float totalDistance;
-    private float roatationPerUnit;
+    private float rotationPerUnit;
     private float amplitude;
 
     private Vector3 right;
@@ -22,7 +22,7 @@ public class RocketObject : MovingWeaponObject {
         this.originalPosition = this.startPosition;
 
         this.totalDistance = Vector3.Magnitude(this.targetPosition - this.startPosition);
-        this.roatationPerUnit = (2.0f * Mathf.PI) / (this.totalDistance / (float)this.swings);
+        this.rotationPerUnit = (2.0f * Mathf.PI) / (this.totalDistance / (float)this.swings);
 	}
     
     public override void Update() {
@@ -48,7 +48,7 @@ public class RocketObject : MovingWeaponObject {
             this.originalPosition += this.direction * Time.deltaTime * this.speed;
 
             float distanceFromStart = Vector3.Magnitude(this.originalPosition - this.startPosition);
-            float sinRotation = this.roatationPerUnit * distanceFromStart;
+            float sinRotation = this.rotationPerUnit * distanceFromStart;
             
             this.lastPosition = this.transform.position;
             this.transform.position = this.originalPosition + this.right * Mathf.Sin(sinRotation) * this.amplitude;

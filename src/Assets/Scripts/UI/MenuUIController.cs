@@ -979,15 +979,15 @@ public class MenuUIController : UnitySingleton<MenuUIController>
 
         // Update New amount icon
 
-        GameObject gameObject = GameUtils.GetChildGameObject(selectorUpgradeGO, "prefab_newAmountIcon");
+        GameObject newAmountContainer = GameUtils.GetChildGameObject(selectorUpgradeGO, "prefab_newAmountIcon");
 
         bool display = amount > 0;
 
-        gameObject.SetActive(display);
+        newAmountContainer.SetActive(display);
 
         if (display)
         {
-            gameObject.GetComponentInChildren<Text>().text = amount + "";
+            newAmountContainer.GetComponentInChildren<Text>().text = amount + "";
         }
     }
 
@@ -1018,13 +1018,13 @@ public class MenuUIController : UnitySingleton<MenuUIController>
         GameUtils.GetChildGameObject(consumableSubFolder, "TextConsumableStats", false).GetComponent<Text>().text = GameUtils.GetConsumableLocalizedStats(selectedConsumableID);
 
         // Consumable Locked
-        bool weaponLocked = !UnitySingleton<ConsumableController>.Instance.IsConsumableUnlocked(selectedConsumableID);
+        bool consumableLocked = !UnitySingleton<ConsumableController>.Instance.IsConsumableUnlocked(selectedConsumableID);
 
-        GameObject weaponLockedContainer = GameUtils.GetChildGameObject(consumableSubFolder, "ConsumableLockedContainer");
-        weaponLockedContainer.SetActive(weaponLocked);
-        if (weaponLocked)
+        GameObject consumableLockedContainer = GameUtils.GetChildGameObject(consumableSubFolder, "ConsumableLockedContainer");
+        consumableLockedContainer.SetActive(consumableLocked);
+        if (consumableLocked)
         {
-            GameObject textSectorLockGO = GameUtils.GetChildGameObject(weaponLockedContainer, "UnlockLvlText");
+            GameObject textSectorLockGO = GameUtils.GetChildGameObject(consumableLockedContainer, "UnlockLvlText");
 
             int lvlUnlock = UnitySingleton<ConsumableController>.Instance.GetConsumableLvlUnlock(selectedConsumableID);
             textSectorLockGO.GetComponent<LocalizedText>().LocalizedFullText = LocalizationManager.UNLOCK_LVL_TEXT + " " + UnitySingleton<ChallengeController>.Instance.ConvertSectorNumberToChallengeNumber(lvlUnlock);
@@ -1435,18 +1435,18 @@ public class MenuUIController : UnitySingleton<MenuUIController>
         }
     }
 
-    void ActivateStoreSubFolder(GameObject storeFolder)
+    void ActivateStoreSubFolder(GameObject storeSubFolder)
     {
         //send nav to DD
         DeltaDNA.GameEvent ddEvent = new DeltaDNA.GameEvent("navigation");
-        ddEvent = ddEvent.AddParam("navigationName", storeFolder.name).AddParam("sceneName", SceneManager.GetActiveScene().name);
+        ddEvent = ddEvent.AddParam("navigationName", storeSubFolder.name).AddParam("sceneName", SceneManager.GetActiveScene().name);
         DeltaDNA.DDNA.Instance.RecordEvent(ddEvent);
 
         standardPacksSubFolder.SetActive(false);
         goldPacksSubFolder.SetActive(false);
         creditPacksSubFolder.SetActive(false);
 
-        activeStoreSubFolder = storeFolder;
+        activeStoreSubFolder = storeSubFolder;
         activeStoreSubFolder.SetActive(true);
 
         standardPacksButton.gameObject.SetActive(true);
@@ -1526,14 +1526,14 @@ public class MenuUIController : UnitySingleton<MenuUIController>
         }
     }
 
-    void ActivateOptionsSubFolder(GameObject optionsFolder)
+    void ActivateOptionsSubFolder(GameObject settingsSubFolder)
     {
         //send nav to DD
         DeltaDNA.GameEvent ddEvent = new DeltaDNA.GameEvent("navigation");
-        ddEvent = ddEvent.AddParam("navigationName", optionsFolder.name).AddParam("sceneName", SceneManager.GetActiveScene().name);
+        ddEvent = ddEvent.AddParam("navigationName", settingsSubFolder.name).AddParam("sceneName", SceneManager.GetActiveScene().name);
         DeltaDNA.DDNA.Instance.RecordEvent(ddEvent);
 
-        activeOptionsSubFolder = optionsFolder;
+        activeOptionsSubFolder = settingsSubFolder;
         activeOptionsSubFolder.SetActive(true);
 
         settingsActiveTab.SetActive(false);
