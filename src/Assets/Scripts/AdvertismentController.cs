@@ -87,7 +87,7 @@ public class AdvertismentController : UnitySingleton<AdvertismentController>
     }
     public bool AdvertismentReady()
     {
-        return Singleton<DDNASmartAds>.Instance.IsRewardedAdAvailable() && (Application.internetReachability != NetworkReachability.NotReachable ? true : false);
+        return Singleton<DDNASmartAds>.Instance.IsRewardedAdAvailable() && Application.internetReachability != NetworkReachability.NotReachable;
     }
     public void SaveAdvertismentsWatched(DataController.SAVEPRIORITY priority)
     {

@@ -259,8 +259,7 @@ public class DataController : UnitySingleton<DataController>
       {
         try
         {
-          SaveDataBundle returnStruct = JsonConvert.DeserializeObject<SaveDataBundle>(reader.ReadToEnd(), serializerSettings);
-          return returnStruct;
+          return JsonConvert.DeserializeObject<SaveDataBundle>(reader.ReadToEnd(), serializerSettings);
 
         }
         catch (Exception ex) { Debug.LogError("Error when reading stream: " + ex.Message); }
@@ -549,20 +548,19 @@ public class DataController : UnitySingleton<DataController>
     if (dailyDirty)
       JsonUtils<DailyData>.Save("daily1_30.json", UnitySingleton<DailyController>.Instance.DynamicData, false);
 
-    bool saveData = false;
-    dailyDirty = saveData;
-    leaderboardDirty = saveData;
-    packDataDirty = saveData;
-    weaponDataDirty = saveData;
-    advertismentDataDirty = saveData;
-    upgradeDataDirty = saveData;
-    cardDataDirty = saveData;
-    currencyDataDirty = saveData;
-    consumableDataDirty = saveData;
-    operationDataDirty = saveData;
-    lastStandDataDirty = saveData;
-    challengeDataDirty = saveData;
-    achievementDataDirty = saveData;
+    dailyDirty = false;
+    leaderboardDirty = false;
+    packDataDirty = false;
+    weaponDataDirty = false;
+    advertismentDataDirty = false;
+    upgradeDataDirty = false;
+    cardDataDirty = false;
+    currencyDataDirty = false;
+    consumableDataDirty = false;
+    operationDataDirty = false;
+    lastStandDataDirty = false;
+    challengeDataDirty = false;
+    achievementDataDirty = false;
 
     isSaving = false;
   }

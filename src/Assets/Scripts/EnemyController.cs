@@ -685,7 +685,6 @@ public class EnemyController : UnitySingleton<EnemyController>
     private PathNode GetRandomValidStartNode(List<PathNode> startNodes)
     {
         List<PathNode> validStartNodes = GetValidStartNodes(startNodes);
-        PathNode startNode = null;
 
         int rand = Random.Range(0, validStartNodes.Count);
 
@@ -697,8 +696,7 @@ public class EnemyController : UnitySingleton<EnemyController>
             }
         }
 
-        startNode = validStartNodes[rand];
-        return startNode;
+        return validStartNodes[rand];
     }
 
     /// <summary>
@@ -1020,10 +1018,10 @@ public class EnemyController : UnitySingleton<EnemyController>
     {
         BossSpecial bossSpecial = GetBossSpecial(special);
         int oldValue = bossSpecial.active;
-        bossSpecial.active += !active ? -1 : 1;
+        bossSpecial.active += active ? 1 : -1;
 
         // we should show alert!
-        if (oldValue == 0 && active != false)
+        if (oldValue == 0 && active)
         {
             ShowSpecialAlert(special, true);
         }

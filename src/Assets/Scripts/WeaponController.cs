@@ -1211,7 +1211,7 @@ public class WeaponController : UnitySingleton<WeaponController>
                 (explosionRadius / 10).ToString() + " M" : (explosionRadius * 10).ToString() + " M";
         case GameUtils.EWeaponUpgrade.GROUND:
             return (weaponID == GameUtils.BaseID.ROCKETS) ?
-                ((GetWeaponBaseGroundDamage(weaponID, -1) * 5) + " DMG").ToString() : GetWeaponBaseGroundDamage(weaponID, -1).ToString() + " DMG";
+                (GetWeaponBaseGroundDamage(weaponID, -1) * 5) + " DMG" : GetWeaponBaseGroundDamage(weaponID, -1).ToString() + " DMG";
         case GameUtils.EWeaponUpgrade.HEALTH:
             return (Math.Ceiling(GetWeaponBaseHealth(weaponID, -1))).ToString();
         case GameUtils.EWeaponUpgrade.REGEN:
@@ -1429,8 +1429,7 @@ public class WeaponController : UnitySingleton<WeaponController>
 
     private float GetWeaponQuickRegeneration(GameUtils.BaseID weaponID)
     {
-        float baseRegeneration = 1f / GetWeaponAmmoCountForReload(weaponID);
-        return baseRegeneration;
+        return 1f / GetWeaponAmmoCountForReload(weaponID);
     }
 
     private int GetWeaponAmmoCountForReload(GameUtils.BaseID weaponID)
@@ -1487,8 +1486,7 @@ public class WeaponController : UnitySingleton<WeaponController>
 
     private float GetWeaponInGameSightRadius(GameUtils.BaseID weaponID)
     {
-        float finalSightRadius = GetWeaponBaseSightRadius(weaponID, weaponLvlLimit);
-        return finalSightRadius;
+        return GetWeaponBaseSightRadius(weaponID, weaponLvlLimit);
     }
 
     public void SpawnExplosion(Vector3 position, float groundPower, float airPower, float radius)

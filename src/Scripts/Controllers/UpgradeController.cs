@@ -100,8 +100,7 @@ public class UpgradeController : UnitySingleton<UpgradeController> {
 			totalUpgrades = totalUpgrades + weaponUpgrades[weaponID][(EWeaponUpgrade)i];
 		}
 		
-		int weaponProgression = Mathf.FloorToInt(totalUpgrades % 8);
-		return weaponProgression;
+		return Mathf.FloorToInt(totalUpgrades % 8);
 	}
 	
 	public Sprite GetWeaponRankIcon(BaseID weaponID, int weaponLvlLimit) {

@@ -22,7 +22,7 @@ public class RocketObject : MovingWeaponObject {
         this.originalPosition = this.startPosition;
 
         this.totalDistance = Vector3.Magnitude(this.targetPosition - this.startPosition);
-        this.rotationPerUnit = (2.0f * Mathf.PI) / (this.totalDistance / (float)this.swings);
+        this.rotationPerUnit = (2.0f * Mathf.PI) / (this.totalDistance / this.swings);
 	}
     
     public override void Update() {

@@ -31,8 +31,7 @@ public class ScaleObject : MonoBehaviour {
     private void ApplyPosition() {
         if (UnitySingleton<PlayfieldController>.Instance.Initialized) {
             if (this.scalePosition) {
-                Vector3 temp = this.gameObject.transform.position;
-                this.gameObject.transform.position =  UnitySingleton<PlayfieldController>.Instance.AdjustScalePosition(temp);
+                this.gameObject.transform.position =  UnitySingleton<PlayfieldController>.Instance.AdjustScalePosition(this.gameObject.transform.position);
             } 
             this.positioned = true;
         }
@@ -41,12 +40,10 @@ public class ScaleObject : MonoBehaviour {
     private void ApplyScale() {
         if (UnitySingleton<PlayfieldController>.Instance.Initialized) {
             if (this.scaleSize && !this.inverseSize) {
-                Vector3 temp = this.gameObject.transform.localScale;
-                this.gameObject.transform.localScale = UnitySingleton<PlayfieldController>.Instance.AdjustScaleSize(temp);
+                this.gameObject.transform.localScale = UnitySingleton<PlayfieldController>.Instance.AdjustScaleSize(this.gameObject.transform.localScale);
             }
             if (this.scaleSize && this.inverseSize) {
-                Vector3 temp = this.gameObject.transform.localScale;
-                this.gameObject.transform.localScale = UnitySingleton<PlayfieldController>.Instance.AdjustScaleSizeInverse(temp);
+                this.gameObject.transform.localScale = UnitySingleton<PlayfieldController>.Instance.AdjustScaleSizeInverse(this.gameObject.transform.localScale);
             }
             this.scaled = true;
         }

@@ -117,14 +117,14 @@ public class WeaponObject : BaseObject {
         base.BaseDestroyed(value);
         UnitySingleton<WeaponController>.Instance.UnregisterWeapon(baseID);
 
-        GameObject destroyedWeaponObjectTop = (GameObject)(GameObject.Instantiate(Resources.Load("BaseDestroyedCanvas"), this.transform.position, this.weaponImageTop.transform.rotation,  GameObject.Find("Bases").transform)) as GameObject;
+        GameObject destroyedWeaponObjectTop = (GameObject)GameObject.Instantiate(Resources.Load("BaseDestroyedCanvas"), this.transform.position, this.weaponImageTop.transform.rotation,  GameObject.Find("Bases").transform);
         foreach (RawImage image in destroyedWeaponObjectTop.GetComponentsInChildren<RawImage>()) {
             image.texture = this.weaponTopDestroyedTexture;
         }
 
         if (this.weaponBottomDestroyedTexture)
         {
-            GameObject destroyedWeaponObjectBottom = (GameObject)(GameObject.Instantiate(Resources.Load("BaseDestroyedCanvas"), this.transform.position, Quaternion.identity, GameObject.Find("Bases").transform)) as GameObject;
+            GameObject destroyedWeaponObjectBottom = (GameObject)GameObject.Instantiate(Resources.Load("BaseDestroyedCanvas"), this.transform.position, Quaternion.identity, GameObject.Find("Bases").transform);
             foreach (RawImage image in destroyedWeaponObjectBottom.GetComponentsInChildren<RawImage>())
             {
                 image.texture = this.weaponBottomDestroyedTexture;

@@ -745,7 +745,7 @@ public class MenuUIController : UnitySingleton<MenuUIController>
 
         GameObject weaponRankSlider = GameUtils.GetChildGameObject(weaponSubFolder, "SliderWeaponRank");
         weaponRankSlider.SetActive(weaponRank < 10);
-        weaponRankSlider.GetComponent<Slider>().value = (float)UnitySingleton<UpgradeController>.Instance.GetWeaponRankProgression(selectedWeaponID);
+        weaponRankSlider.GetComponent<Slider>().value = UnitySingleton<UpgradeController>.Instance.GetWeaponRankProgression(selectedWeaponID);
 
         // Weapon Name
         GameUtils.GetChildGameObject(weaponSubFolder, "TextWeaponName", false).GetComponent<Text>().text = GameUtils.GetWeaponLocalizedName(selectedWeaponID).ToUpper();
