@@ -465,7 +465,7 @@ public class WeaponController : UnitySingleton<WeaponController>
             Social.ReportProgress("ACHIEVEMENT_ID_FIREPOWER", 100.0, (bool success) => {
                 Debug.Log("Unlocked FirePower Achievement");
             });
-            if (unlockedWeapons.Count >= 6)
+            if (unlockedWeapons.Count >= (int)GameUtils.BaseID.COUNT)
             {
                 Social.ReportProgress("ACHIEVEMENT_ID_ARSENAL", 100.0, (bool success) => {
                     Debug.Log("Unlocked Arsenal Achievement");
@@ -768,7 +768,7 @@ public class WeaponController : UnitySingleton<WeaponController>
 		    
 		FireWeapon(weaponID, touchPosition);
 
-        if(weaponID != GameUtils.BaseID.LASER && weaponID != default(GameUtils.BaseID))
+        if(weaponID != GameUtils.BaseID.LASER && weaponID != GameUtils.BaseID.MISSILE)
         {
             GameObject targetMarker = GetTargetMarkerFromPool();
             targetMarker.transform.position = touchPosition;
@@ -897,7 +897,7 @@ public class WeaponController : UnitySingleton<WeaponController>
         Vector3 randomizedPosition = position;
         for(int tries = 0; tries < 5; tries++)
         {
-            float randomNumber = UnityEngine.Random.Range(60.000004f*PlayfieldController.Instance.WidthScale/4, 60.000004f*PlayfieldController.Instance.WidthScale);
+            float randomNumber = UnityEngine.Random.Range(60f*PlayfieldController.Instance.WidthScale/4, 60f*PlayfieldController.Instance.WidthScale);
             float angle = UnityEngine.Random.Range(0f, 360f);
             Vector3 vecOffset = Quaternion.AngleAxis(angle, Vector3.forward) * Vector3.up;
             vecOffset *= randomNumber;
@@ -1098,7 +1098,7 @@ public class WeaponController : UnitySingleton<WeaponController>
 
     public void PerformQuickFullAmmoRegen()
     {
-        for(int w = 0; w <= 5; w++)
+        for(int w = 0; w < (int)GameUtils.BaseID.COUNT; w++)
         {
             GameUtils.BaseID weaponID = (GameUtils.BaseID)w;
 

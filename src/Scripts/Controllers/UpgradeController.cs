@@ -34,7 +34,7 @@ public class UpgradeController : UnitySingleton<UpgradeController> {
 	
 	public void ResetWeaponUpgrades() { 		
 		weaponUpgrades = new Dictionary<BaseID, Dictionary<EWeaponUpgrade, int>>();	
-		for (int i = 0; i < 6; i++){
+		for (int i = 0; i < (int)BaseID.COUNT; i++){
 			BaseID id = (BaseID)i;
 			weaponUpgrades[id] = new Dictionary<EWeaponUpgrade, int>() {
 				{ EWeaponUpgrade.SPEED, 0 },
@@ -82,11 +82,11 @@ public class UpgradeController : UnitySingleton<UpgradeController> {
 	
 	public int GetWeaponRankLevel(BaseID weaponID, int weaponLvlLimit = -1) {
 		int totalUpgrades = 0;
-		for (int i = 0; i < 8; i++) {
+		for (int i = 0; i < (int)EWeaponUpgrade.COUNT; i++) {
 			totalUpgrades = totalUpgrades + weaponUpgrades[weaponID][(EWeaponUpgrade)i];
 		}
 		
-		int weaponLvl = Mathf.FloorToInt(totalUpgrades / 8);
+		int weaponLvl = Mathf.FloorToInt(totalUpgrades / (int)EWeaponUpgrade.COUNT);
 		if (weaponLvlLimit >= 0) {
 			weaponLvl = Mathf.Min(weaponLvl, weaponLvlLimit);
 		}
@@ -96,11 +96,11 @@ public class UpgradeController : UnitySingleton<UpgradeController> {
 	
 	public int GetWeaponRankProgression(BaseID weaponID) {		
 		int totalUpgrades = 0;
-		for (int i = 0; i < 8; i++) {
+		for (int i = 0; i < (int)EWeaponUpgrade.COUNT; i++) {
 			totalUpgrades = totalUpgrades + weaponUpgrades[weaponID][(EWeaponUpgrade)i];
 		}
 		
-		return Mathf.FloorToInt(totalUpgrades % 8);
+		return Mathf.FloorToInt(totalUpgrades % (int)EWeaponUpgrade.COUNT);
 	}
 	
 	public Sprite GetWeaponRankIcon(BaseID weaponID, int weaponLvlLimit) {
