@@ -20,10 +20,6 @@ public class BuildingObject : BaseObject
     public GameUtils.EConsumable ConsumableProduction { get { return this.consumableProduction; } }
 
 
-    public BuildingObject()
-    {
-    }
-
     public override bool Update()
     {
         if (!base.Update())

@@ -20,10 +20,6 @@ public class DroneObject : SightRadiusObject
 
     #endregion
 
-    public DroneObject()
-    {
-    }
-
     private void Awake()
     {
         this.droneAudio = GetComponent<AudioSource>();

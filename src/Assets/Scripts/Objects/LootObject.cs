@@ -10,10 +10,6 @@ public class LootObject : MonoBehaviour
     private ELootType lootType;
     private float lifeTimer;
 
-    public LootObject()
-    {
-    }
-
     private void Awake()
     {
         this.lootButton = GetComponentInChildren<Button>();
