@@ -847,9 +847,9 @@ public class DataController : UnitySingleton<DataController>
     return true;
   }
 
-  void OnApplicationFocus(bool pauseStatus)
+  void OnApplicationFocus(bool hasFocus)
   {
-    if (pauseStatus == false)
+    if (hasFocus == false)
     {
       if (AllLoaded == true)
       {
